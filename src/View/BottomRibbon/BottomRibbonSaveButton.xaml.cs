@@ -1,0 +1,16 @@
+/*
+ * Code-behind for a BottomRibbonToggleButton subclass with empty markup; the constructor only
+ * loads that markup.
+ */
+namespace Keysight.BenchVue.Common.ApplicationBase.View.BottomRibbon
+{
+    public partial class BottomRibbonSaveButton
+    {
+        #region Construction
+        public BottomRibbonSaveButton()
+        {
+            InitializeComponent();
+        }
+        #endregion
+    }
+}
