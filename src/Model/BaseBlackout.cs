@@ -1,6 +1,3 @@
-using Keysight.BenchVue.Common.ApplicationBase.Model.Services;
-using Keysight.BenchVue.Common.ApplicationBase.ViewModel;
-using Keysight.BenchVue.Common.ApplicationBase.IoC;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,19 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Keysight.BenchVue.Common.TypeSystem;
-using Keysight.BenchVue.Common.Instrument;
-using Keysight.BenchVue.Common.UI.Services;
-using Keysight.BenchVue.Common.UI;
 using Keysight.BenchVue.Common.ApplicationBase.Model;
-using Keysight.BenchVue.Common.ApplicationBase.Model.DataLog;
-using Keysight.BenchVue.Common.ApplicationBase.IoC;
-using Keysight.BenchVue.Common.ApplicationBase.View;
-using Keysight.BenchVue.Common.ApplicationBase.ViewModel;
 using Keysight.BenchVue.Common.ApplicationBase.Model.Screenshot;
-using Keysight.BenchVue.Common.ApplicationBase.Model.Services;
-using Keysight.BenchVue.Common.ApplicationBase.Model.Interfaces;
-using Keysight.BenchVue.Common.Resources;
-using Keysight.BenchVue.Common.Resources.Resources;
 using Keysight.BenchVue.Common.ApplicationBase.Resources;
 
 namespace Keysight.BenchVue.Common.ApplicationBase.Model

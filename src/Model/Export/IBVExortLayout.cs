@@ -1,5 +1,3 @@
-using Keysight.BenchVue.Common.ApplicationBase.IoC;
-using Keysight.BenchVue.Common.ApplicationBase.Model.DataAnalytics;
 
 namespace Keysight.BenchVue.Common.ApplicationBase.Model.Export
 {
