@@ -1,11 +1,9 @@
 using Keysight.BenchVue.Common.ApplicationBase.Model;
-using Keysight.BenchVue.Common.ApplicationBase.Model.BasePluggable;
 using Keysight.BenchVue.Common.ApplicationBase.Model.DataLog;
 using Keysight.BenchVue.Common.ApplicationBase.Model.Export;
 using Keysight.BenchVue.Common.ApplicationBase.Model.Licensing;
 using Keysight.BenchVue.Common.ApplicationBase.Model.Screenshot;
 using Keysight.BenchVue.Common.ApplicationBase.Model.Services;
-using Keysight.BenchVue.Common.ApplicationBase.Model.View;
 using Microsoft.Practices.Unity;
 
 namespace Keysight.BenchVue.Common.ApplicationBase.IoC

@@ -1,5 +1,4 @@
 using Microsoft.Practices.Unity;
-using Keysight.BenchVue.Common.Instrument;
 using Keysight.BenchVue.Common.ApplicationBase.Model.DataLog;
 using Keysight.BenchVue.Common.ApplicationBase.Model.Screenshot;
 using Keysight.BenchVue.Common.ApplicationBase.Model.Services;

@@ -1,7 +1,6 @@
 using System;
 
 using Keysight.BenchVue.Common.ApplicationBase.IoC;
-using Keysight.BenchVue.Common.ApplicationBase.Model.Plugin;
 using Keysight.BenchVue.Common.TypeSystem;
 using Keysight.BenchVue.Common.TypeSystem.Interop.BenchInterop2;
 using Keysight.BenchVue.Common.TypeSystem.Plugin.State;

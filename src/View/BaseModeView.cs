@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Keysight.BenchVue.Common.ApplicationBase.Interface;
 using Keysight.BenchVue.Common.ApplicationBase.Model;
 using Keysight.BenchVue.Common.TypeSystem;
 using Keysight.BenchVue.Common.UI.Controls;

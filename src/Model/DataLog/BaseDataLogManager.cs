@@ -1,5 +1,4 @@
 using Keysight.BenchVue.Common.ApplicationBase.IoC;
-using Keysight.BenchVue.Common.ApplicationBase.Licensing;
 using Keysight.BenchVue.Common.ApplicationBase.Model.Export;
 using Keysight.BenchVue.Common.ApplicationBase.Model.Services;
 using Keysight.BenchVue.Common.ApplicationBase.Resources.Strings;

@@ -27,7 +27,6 @@ using Keysight.BenchVue.Common.ApplicationBase.IoC;
 using Keysight.BenchVue.Common.ApplicationBase.Model;
 using Keysight.BenchVue.Common.ApplicationBase.Model.DataLog;
 using Keysight.BenchVue.Common.ApplicationBase.Resources.Strings;
-using Keysight.BenchVue.Common.ApplicationBase.ViewModel.Instruments;
 using Keysight.BenchVue.Common.ChartControl;
 using Keysight.BenchVue.Common.ChartControl.View.Composite;
 using Keysight.BenchVue.Common.ChartControl.ViewModel.Composite;

@@ -1,0 +1,7 @@
+// Stand-in for the Windows API Code Pack shell property system (Microsoft.WindowsAPICodePack).
+namespace Microsoft.WindowsAPICodePack.Shell.PropertySystem
+{
+    public static class SystemProperties
+    {
+    }
+}
