@@ -8,10 +8,7 @@ namespace Keysight.BenchVue.Common.CclInterop { internal class __Scratch5 { } }
 namespace Keysight.BenchVue.Common.ChartControl { internal class __Scratch6 { } }
 namespace Keysight.BenchVue.Common.ChartControl.View.Composite { internal class __Scratch7 { } }
 namespace Keysight.BenchVue.Common.ChartControl.ViewModel.Composite { internal class __Scratch8 { } }
-namespace Keysight.BenchVue.Common.DefectReporter { internal class __Scratch9 { } }
-namespace Keysight.BenchVue.Common.Licensing { internal class __Scratch11 { } }
 namespace Keysight.BenchVue.Common.Licensing.Interface { internal class __Scratch12 { } }
-namespace Keysight.BenchVue.Common.Locator { internal class __Scratch13 { } }
 namespace Keysight.BenchVue.Common.Naming { internal class __Scratch14 { } }
 namespace Keysight.BenchVue.Common.Resources { internal class __Scratch15 { } }
 namespace Keysight.BenchVue.Common.Resources.Resources { internal class __Scratch16 { } }

@@ -118,7 +118,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
             catch (Exception ex)
             {
                 BenchVueLogger.Instance.Log("[BaseSettingsManager] WriteSettings Exception: " + ex.Message);
-                throw new Exception(String.Format(Strings.BaseStrings.Settings_FailedToWrite, ex.Message));
+                throw new Exception(String.Format(BaseStrings.Settings_FailedToWrite, ex.Message));
             }
         }
 
@@ -170,20 +170,20 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
             }
             catch (Exception ex)
             {
-                throw new Exception(String.Format(Strings.BaseStrings.Settings_FailedToRead, ex.Message));
+                throw new Exception(String.Format(BaseStrings.Settings_FailedToRead, ex.Message));
             }
 
             try
             {
                 LoadSettingsFromText(fileContents);
             } 
-            catch (Exception) 
+            catch (Exception ex) 
             {
                 //Problem with loading settings, build with defaults, and notify the user
                 TypeSystem.Utility.BeginInvokeSafe(() =>
                 {
                     var notification = new NotificationMessageModel();
-                    notification.Message = String.Format(Strings.BaseStrings.Settings_ProblemReadingSettings, Strings.BaseStrings.Settings_DefaultSettings);
+                    notification.Message = String.Format(BaseStrings.Settings_ProblemReadingSettings, ex.Message, BaseStrings.Settings_DefaultSettings);
                     notification.Severity = CommonErrorSeverity.Error;
                     notification.AnchorTag = CommonErrorAnchorTags.BottomRibbonExportErrorAnchor;
                     BaseNotificationManager.RaiseNotification(notification);

@@ -5,10 +5,10 @@ namespace Keysight.BenchVue.Common.Resources.Resources
     public static class CommonStrings
     {
         public static string AutomationInProgress { get { return "Automation in progress"; } }
-        public static string CommonApplicationCopyright { get { return "© Keysight Technologies. All rights reserved."; } }
+        public static string CommonApplicationCopyright { get { return "All rights reserved."; } }
         public static string CommonApplicationCopyrightMatlab { get { return "MATLAB is a registered trademark of The MathWorks, Inc."; } }
-        public static string CommonApplicationLicenseURL { get { return "License agreement"; } }
-        public static string CommonApplicationSupportURL { get { return "Support"; } }
+        public static string CommonApplicationLicenseURL { get { return "https://www.example.com/license"; } }
+        public static string CommonApplicationSupportURL { get { return "https://www.example.com/support"; } }
         public static string CommonApplicationTitle { get { return "Application"; } }
         public static string CommonBenchTileCloseTileDialogMessage { get { return "Closing this window also closes its tile in the bench."; } }
         public static string CommonBenchTileCloseTileDialogTitle { get { return "Close tile"; } }
@@ -65,7 +65,7 @@ namespace Keysight.BenchVue.Common.Resources.Resources
         public static string LBL_Summary { get { return "Summary"; } }
         public static string LBL_TotalSamples { get { return "Total samples"; } }
         public static string LBL_Word { get { return "Word"; } }
-        public static string LBL_WordReoprtBenchVueFooter { get { return "Report created by BenchVue"; } }
+        public static string LBL_WordReoprtBenchVueFooter { get { return "Report created by the bench"; } }
         public static string MeasurementSpecialValueClipHigh { get { return "Clipped high"; } }
         public static string MeasurementSpecialValueClipLow { get { return "Clipped low"; } }
         public static string MeasurementSpecialValueHole { get { return "No data"; } }

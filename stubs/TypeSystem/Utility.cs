@@ -274,3 +274,15 @@ namespace Keysight.BenchVue.Common.TypeSystem
         }
     }
 }
+
+namespace Keysight.BenchVue.Common.TypeSystem
+{
+    /// <summary>Stand-in for the help viewer: the host's help content is not here, so the request is logged.</summary>
+    public static class HelpFileExtractor
+    {
+        public static void ShowHelpFile(string topic, bool isPoppedIn, string helpFile)
+        {
+            BenchVueLogger.Instance.Log("[Help] " + topic);
+        }
+    }
+}

@@ -69,7 +69,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Export
 
                                 var args = new CreateImageForExportRequestEventArgs(dlgViewModel1.FullFileName, selectedImageFileType, exportDestination);
 
-                                if (BaseAppManager.SelectedApplicationMode == ApplicationMode.DataLog.ToString())
+                                if (BaseAppManager.SelectedApplicationMode == BaseApplicationMode.DataLog.ToString())
                                 {
                                     Common.ApplicationBase.IoC.BaseServiceLocator.BaseExportManager.RaiseCreateImageForExportRequest(args);
                                 }
