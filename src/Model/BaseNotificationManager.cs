@@ -158,6 +158,15 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
                 RaiseNotification(notification);
             }
         }
+
+        /// <summary>
+        /// This method should be called to raise an informational notification.
+        /// </summary>
+        /// <param name="message">the notification message</param>
+        public void RaiseNotification(String message)
+        {
+            RaiseNotification(message, CommonErrorSeverity.Information);
+        }
         
         /// <summary>
         /// This method should be called to raise an error notification for an exception.

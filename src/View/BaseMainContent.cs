@@ -13,7 +13,6 @@ using Keysight.BenchVue.Common.ApplicationBase.ViewModel;
 using Keysight.BenchVue.Common.Resources.Resources;
 using Keysight.BenchVue.Common.TypeSystem;
 using Keysight.BenchVue.Common.UI.Controls;
-using Keysight.BenchVue.Common.UI.Controls.Helpers;
 using Keysight.BenchVue.Common.UI.ErrorManager;
 
 namespace Keysight.BenchVue.Common.ApplicationBase.View
@@ -114,6 +113,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View
                     new Binding("BlackoutViewModel.BlackoutProgressValue"));
 
                 _mainContentGrid.Children.Add(blackoutOverlay);
+                Content = _mainContentGrid;
             }
         }
 

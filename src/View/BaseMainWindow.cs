@@ -11,7 +11,7 @@ using Keysight.BenchVue.Common.ApplicationBase.IoC;
 using Keysight.BenchVue.Common.ApplicationBase.ViewModel;
 using Keysight.BenchVue.Common.Resources.Resources;
 using Keysight.BenchVue.Common.TypeSystem;
-using Keysight.BenchVue.Common.TypeSystem.Interop;
+using BenchInterop2 = Keysight.BenchVue.Common.TypeSystem.Interop.BenchInterop2;
 using Keysight.BenchVue.Common.UI.Controls;
 using Keysight.BenchVue.Common.UI.ErrorManager;
 using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
@@ -20,7 +20,6 @@ using SystemProperties = Microsoft.WindowsAPICodePack.Shell.PropertySystem.Syste
 
 namespace Keysight.BenchVue.Common.ApplicationBase.View
 {
-    using UI.Controls.Helpers;
     using System.Windows.Controls;
     using System.Threading;
 

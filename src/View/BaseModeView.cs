@@ -8,8 +8,6 @@ using Keysight.BenchVue.Common.UI.Controls;
 
 namespace Keysight.BenchVue.Common.ApplicationBase.View
 {
-    using UI.Style;
-
     public class BaseModeView : UserControl
     {
         #region Public Static DependancyProperties

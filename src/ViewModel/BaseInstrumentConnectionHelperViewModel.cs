@@ -10,7 +10,6 @@ using Keysight.BenchVue.Common.UI.Controls;
 using Keysight.BenchVue.Common.ApplicationBase.Model;
 using Keysight.BenchVue.Common.ApplicationBase.IoC;
 using Keysight.BenchVue.Common.TypeSystem;
-using Keysight.BenchVue.Common.Util;
 
 namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel
 {

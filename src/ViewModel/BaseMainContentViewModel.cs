@@ -370,7 +370,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel
                         vm.BlackoutTitle = Resources.Strings.BaseStrings.Instrument_UnableToInitialize;
                         vm.BlackoutSubTitle = null;
                         vm.BlackoutIconOptions = AppBlackoutIconOptions.Error;
-                        InstrumentUnableToConnectBlackout connectionFailedInfo = (InstrumentUnableToConnectBlackout)info;
+                        InstrumentUnableToInitializeBlackout connectionFailedInfo = (InstrumentUnableToInitializeBlackout)info;
                         if (!string.IsNullOrEmpty(connectionFailedInfo.ErrorMessage))
                         {
                             vm.BlackoutSubTitle = connectionFailedInfo.ErrorMessage;

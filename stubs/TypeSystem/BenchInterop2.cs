@@ -20,20 +20,21 @@ namespace Keysight.BenchVue.Common.TypeSystem.Interop.BenchInterop2
         Close,
         Export,
         StateSave,
-        StateLoad
+        StateLoad,
+        AllInputs
     }
 
     public class IsAppSafeMessage
     {
         public IsAppSafeMessage(bool isSafe, string message, int errorCode, bool canOverride)
         {
-            IsSafe = isSafe;
+            Safe = isSafe;
             Message = message;
             ErrorCode = errorCode;
             CanOverride = canOverride;
         }
 
-        public bool IsSafe { get; private set; }
+        public bool Safe { get; private set; }
         public string Message { get; private set; }
         public int ErrorCode { get; private set; }
         public bool CanOverride { get; private set; }

@@ -125,7 +125,7 @@ namespace Keysight.BenchVue.Common.TypeSystem
             return args[index];
         }
 
-        public string InstrumentAddress { get; private set; }
+        public string InstrumentAddress { get; set; }
         public string DataFile { get; private set; }
         public int Language { get; private set; }
         public bool DemoMode { get; private set; }

@@ -10,7 +10,6 @@ using System.Windows.Automation.Peers;
 using System.Windows.Automation;
 using System.Windows.Controls.Primitives;
 using Microsoft.Practices.Unity;
-using Keysight.BenchVue.Common.Services.Activities;
 using Keysight.BenchVue.Common.UI.Controls;
 
 namespace Keysight.BenchVue.Common.ApplicationBase.View.BottomRibbon

@@ -5,7 +5,6 @@
 using System.Windows;
 using Keysight.BenchVue.Common.ApplicationBase.Model;
 using Keysight.BenchVue.Common.ApplicationBase.ViewModel;
-using Keysight.BenchVue.Common.Util;
 
 namespace Keysight.BenchVue.Common.ApplicationBase.View.BottomRibbon
 {

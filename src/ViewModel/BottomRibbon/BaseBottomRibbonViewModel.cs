@@ -6,7 +6,6 @@ using Keysight.BenchVue.Common.ApplicationBase.Model;
 using Keysight.BenchVue.Common.ApplicationBase.Resources.Strings;
 using Keysight.BenchVue.Common.ApplicationBase.View;
 using Keysight.BenchVue.Common.Automation;
-using Keysight.BenchVue.Common.CclInterop;
 using Keysight.BenchVue.Common.Resources.Resources;
 using Keysight.BenchVue.Common.TypeSystem;
 using Keysight.BenchVue.Common.UI.Assets.Wsl;
@@ -724,7 +723,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel.BottomRibbon
                         ErrorsFound = true;
 
                         string version = ex.StateVersion;
-                        string msg = string.Format(BaseStrings.StateFile_VersionIncompatible, version);
+                        string msg = string.Format(BaseStrings.StateFile_VersionIncompatible, version, version);
 
                         BaseNotificationManager.RaiseNotification(msg, CommonErrorSeverity.Error);
                         BenchVueLogger.Instance.LogError(ex.ToString());
