@@ -17,9 +17,11 @@ namespace Keysight.BenchVue.Common.UI.ViewModels
         private BenchVueAutomationProperty _stateAutomationPayload, _datalogAutomationPayload, _exportAutomationPayload;
         private ICommand _aboutBoxCommand, _pauseInstrumentCommunicationCommand;
 
+        /// <summary>The ribbon's buttons start enabled; the app disables them while they cannot be used.</summary>
         public CommonBottomRibbonViewModel()
         {
             NotificationsList = new ObservableCollection<NotificationMessageModel>();
+            PlayPauseEnabled = SaveEnabled = LoadEnabled = ExportEnabled = SettingEnabled = MobileEnabled = true;
         }
 
         public bool ConnectedEnabled { get { return _connectedEnabled; } set { Set(ref _connectedEnabled, value); } }
