@@ -444,6 +444,11 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
             return string.Empty;
         }
 
+        public virtual string GetFormattedSetupDataString()
+        {
+            return string.Empty;
+        }
+
         #endregion
     }
 

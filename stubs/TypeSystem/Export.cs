@@ -28,9 +28,15 @@ namespace Keysight.BenchVue.Common.TypeSystem
 
     public class ExportDataPreference1
     {
+        public string FileNameWithPath { get; set; }
+        public string ColumnSeparator { get; set; }
+        public bool IsOverwriteFile { get; set; }
+        public bool IsIncludeSetupInfo { get; set; }
     }
 
     public class AppExportContext
     {
+        public System.Collections.Generic.List<Keysight.BenchVue.DataManagerShared.HeaderRow> HeaderMetaData { get; set; }
+        public System.DateTime AcquisitionDate { get; set; }
     }
 }

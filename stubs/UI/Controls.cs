@@ -1,16 +1,9 @@
 // Stand-in for the suite's UI controls.
 namespace Keysight.BenchVue.Common.UI.Controls
 {
-    public class FilenameModel
-    {
-    }
-
-    public class FilenameViewModel
-    {
-    }
-
     public class GenericExportDialogSettings
     {
+        public System.Collections.Generic.Dictionary<string, object> TraceSummeryKeyValuePair { get; } = new System.Collections.Generic.Dictionary<string, object>();
     }
 
     public enum AppBlackoutIconOptions

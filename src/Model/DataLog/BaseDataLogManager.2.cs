@@ -1,10 +1,8 @@
-using Keysight.BenchVue.Common.Alarm;
 using Keysight.BenchVue.Common.ApplicationBase.IoC;
 using Keysight.BenchVue.Common.ApplicationBase.Model.Services;
 using Keysight.BenchVue.Common.ApplicationBase.ViewModel;
 using Keysight.BenchVue.Common.Resources;
 using Keysight.BenchVue.Common.TypeSystem;
-using Keysight.BenchVue.Common.Utilities;
 using Keysight.BenchVue.DataManagerShared;
 
 namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog

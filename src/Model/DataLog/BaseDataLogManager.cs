@@ -11,9 +11,6 @@ using Keysight.BenchVue.Common.UI.ErrorManager;
 using Keysight.BenchVue.DataManager;
 using Keysight.BenchVue.DataManagerClientInterface;
 using Keysight.BenchVue.DataManagerShared;
-using Keysight.TCD.CapXpert.Ccl.Commands;
-using Keysight.TCD.CapXpert.Ccl.Controller;
-using Keysight.TCD.CapXpert.Ccl.Service;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -1408,7 +1405,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 					if (!didSendEmailNotification && IsEmailNotification)
 					{
 						// Build out an alert
-						string subject = String.Format(BaseStrings.LimitNotificationEmailSubject, BaseAppManager.Title);
+						string subject = String.Format(BaseStrings.LimitNotificationEmailSubject, BaseAppManager.Title, SelectedLimitTraceKey, measDataVal);
 						string body = BaseStrings.LimitNotificationEmailBody;
 						body = String.Format(body, BaseAppManager.Title, notificationIdentifier,
 							timestamp.ToLongDateString() + " " + timestamp.ToLongTimeString(),
@@ -1642,7 +1639,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 				datasetName = Path.GetFileNameWithoutExtension(filename);
 				OpenDatalog();
 			}
-			catch (BenchVueException ex)
+			catch (BenchVueException ex) when (ex.ErrorCode == -8006)
 			{
 				if (ex.ErrorCode == -8006)
 				{
@@ -1840,6 +1837,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 					BaseBlackoutManager.HideBlackout("LoadingDataLogFile");
 				}
 			};
+			BaseBlackoutManager.ShowBlackout("LoadingDataLogFile", new LoadingDataLogFileBlackout(true));
 			track.RunWorkerAsync();
 		}
 
@@ -2128,6 +2126,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 							break;
 
 						case "LimitMeasurement":
+							if (reader.IsEmptyElement) break;
 							reader.Read();
 							string mkey = reader.Value.ToString();
 							SelectedLimitTraceKey = mkey;
@@ -2173,6 +2172,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 							break;
 
 						case "BatchFilePath":
+							if (reader.IsEmptyElement) break;
 							reader.Read();
 							BatchFilePath = reader.Value.ToString();
 							break;

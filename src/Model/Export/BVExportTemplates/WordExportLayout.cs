@@ -78,7 +78,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Export.BVExportTemplate
 
                         args.OpenExplorer = false;
 
-                        if (BaseServiceLocator.BaseAppManager.SelectedApplicationMode == AppMode.Screenshot.ToString())
+                        if (BaseServiceLocator.BaseAppManager.SelectedApplicationMode == BaseApplicationMode.Screenshot)
                         {
                             BaseServiceLocator.BaseScreenshotManager.RaiseCreateImageForExportRequest(new CreateImageForExportRequestEventArgs(savePath, System.Drawing.Imaging.ImageFormat.Bmp, BenchInteropExportTargets.Bmp, false));
                         }
