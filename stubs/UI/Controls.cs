@@ -10,16 +10,9 @@ using Keysight.BenchVue.Common.TypeSystem;
 
 namespace Keysight.BenchVue.Common.UI.Controls
 {
-    public class FilenameModel
-    {
-    }
-
-    public class FilenameViewModel
-    {
-    }
-
     public class GenericExportDialogSettings
     {
+        public System.Collections.Generic.Dictionary<string, object> TraceSummeryKeyValuePair { get; } = new System.Collections.Generic.Dictionary<string, object>();
     }
 
     public enum AppBlackoutIconOptions
