@@ -337,7 +337,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
             dr.Setup.AppAssembly = Assembly.GetExecutingAssembly();
             dr.Setup.EmailReportAddress = Constant.GetSupportEmailUsingAppMetaData(BaseConstants.ApplicationDisplayName);
             dr.Setup.TakeScreenshot = true;
-            dr.Show((IoC.BaseServiceLocator.BaseAppService.BaseBenchAppService != null && IoC.BaseServiceLocator.BaseAppService.BaseBenchAppService.IsPoppedIn) ? null : Application.Current.MainWindow, CommonStrings.STR_DefectReportMessageApps, ex);
+            dr.Show((IoC.BaseServiceLocator.BaseAppService.BaseBenchAppService != null && IoC.BaseServiceLocator.BaseAppService.BaseBenchAppService.IsPoppedIn) ? null : Application.Current?.MainWindow, CommonStrings.STR_DefectReportMessageApps, ex);
         }
         public static void ShowExceptionWindow(Exception ex)
         {

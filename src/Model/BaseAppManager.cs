@@ -223,6 +223,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
         public virtual void InitForStartup()
         {
             BaseInstrumentManager.AddReferenceToParentInstrumentManager();
+            BaseInstrumentManager.RunControlEvent += RaiseRunControlMode;
             SetDefaultAppState();
         }
 

@@ -4,7 +4,6 @@ using Keysight.BenchVue.Common.ApplicationBase.Model.Screenshot;
 using Keysight.BenchVue.Common.ApplicationBase.Model.Services;
 using Keysight.BenchVue.Common.TypeSystem;
 using Keysight.BenchVue.Common.UI.Assets.Wsl;
-using Keysight.BenchVue.Common.UI.Services;
 
 using System;
 using System.Collections.Generic;
@@ -181,6 +180,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
         {
             BaseScreenshotManager.AddCallBackReference(this);
             BaseDataLogManager.AddCallBackReference(this);
+            BaseScreenshotManager.RunControlEvent += RaiseRunControlMode;
+            BaseDataLogManager.RunControlEvent += RaiseRunControlMode;
         }
 
         /// <summary>
@@ -300,6 +301,10 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
         /// </summary>
         public virtual void Reconnect()
         {
+            if (BaseBlackoutManager.GetBlackout(BaseBlackoutType.InstrumentConnectionLost) != null)
+            {
+                BaseBlackoutManager.HideBlackout(BaseBlackoutType.InstrumentConnectionLost);
+            }
             Connect();
         }
 

@@ -3,7 +3,6 @@ using System;
 using Keysight.BenchVue.Common.ApplicationBase.IoC;
 using Keysight.BenchVue.Common.TypeSystem;
 using Keysight.BenchVue.Common.TypeSystem.Interop.BenchInterop2;
-using Keysight.BenchVue.Common.TypeSystem.Plugin.State;
 using Keysight.CommunicationsFabric.Protocol;
 
 namespace Keysight.BenchVue.Common.ApplicationBase.Model

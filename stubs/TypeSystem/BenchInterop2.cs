@@ -74,8 +74,6 @@ namespace Keysight.BenchVue.Common.TypeSystem.Interop.BenchInterop2
         public string Title { get; private set; }
     }
 
-    public delegate void ExportStatusNotificationHandler(Keysight.BenchVue.DataManagerShared.BVExportStatusNotification status);
-
     public class BenchAppService : IDisposable
     {
         public BenchAppService(string displayName, bool viewerMode)
@@ -108,6 +106,12 @@ namespace Keysight.BenchVue.Common.TypeSystem.Interop.BenchInterop2
         {
             State = BenchPopInClientStates.Floating;
             return null;
+        }
+
+        /// <summary>The host reports the progress of a bench-wide export here.</summary>
+        public void NotifyExportStatus(Keysight.BenchVue.DataManagerShared.BVExportStatusNotification status)
+        {
+            ExportStatusNotification?.Invoke(status);
         }
 
         public void SimulateHostPopIn()

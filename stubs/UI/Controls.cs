@@ -10,11 +10,6 @@ using Keysight.BenchVue.Common.TypeSystem;
 
 namespace Keysight.BenchVue.Common.UI.Controls
 {
-    public class GenericExportDialogSettings
-    {
-        public System.Collections.Generic.Dictionary<string, object> TraceSummeryKeyValuePair { get; } = new System.Collections.Generic.Dictionary<string, object>();
-    }
-
     public enum AppBlackoutIconOptions
     {
         InProgress,
@@ -69,6 +64,12 @@ namespace Keysight.BenchVue.Common.UI.Controls
 
         public bool? ShowDialogModal(bool isPoppedIn)
         {
+            return ShowDialog();
+        }
+
+        public bool? ShowDialogModal(Window owner)
+        {
+            Owner = owner;
             return ShowDialog();
         }
     }
@@ -126,14 +127,14 @@ namespace Keysight.BenchVue.Common.UI.Controls
     {
     }
 
-    public class InstrumentModel
+    public class InstrumentListItemModel
     {
         public List<InstrumentResource> RelatedResources { get; set; }
     }
 
     public class InstrumentViewModel
     {
-        public InstrumentModel Model { get; set; }
+        public InstrumentListItemModel Model { get; set; }
     }
 
     /// <summary>

@@ -224,7 +224,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Automation
                             }
                             break;
                         case SCPISequenceStepReturnType.Float:
-                            retMap["SCPIReturnValue"] = Double.Parse(responseString);
+                            retMap["SCPIReturnValue"] = Double.Parse(responseString, CultureInfo.InvariantCulture);
                             break;
                         case SCPISequenceStepReturnType.Text:
                             retMap["SCPIReturnValue"] = responseString;

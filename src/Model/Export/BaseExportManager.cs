@@ -338,7 +338,10 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Export
 
         protected void ClearExportBlackout()
         {
-            this.BaseBlackoutManager.HideBlackout("ExportInProgress");
+            if (this.BaseBlackoutManager.GetBlackout("ExportInProgress") != null)
+            {
+                this.BaseBlackoutManager.HideBlackout("ExportInProgress");
+            }
         }
 
         //Handle Progress updates

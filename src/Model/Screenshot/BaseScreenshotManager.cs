@@ -5,7 +5,6 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Screenshot
     using Keysight.BenchVue.Common.TypeSystem;
     using Keysight.BenchVue.Common.UI.Controls.DrawingTools;
     using Keysight.BenchVue.Common.UI.ErrorManager;
-    using Keysight.BenchVue.Common.UI.Utility;
     using System;
     using System.ComponentModel;
     using System.Drawing.Imaging;

@@ -6,7 +6,6 @@ using Keysight.BenchVue.Common.TypeSystem.Interop.BenchInterop2;
 using Keysight.BenchVue.Common.UI.ErrorManager;
 using Keysight.BenchVue.Common.TypeSystem;
 using Keysight.BenchVue.Common.Resources;
-using Keysight.BenchVue.Common.Licensing.Interface;
 using Keysight.BenchVue.Common.ApplicationBase.Model.DataLog;
 using Keysight.BenchVue.Common.ApplicationBase.Model.Screenshot;
 using Keysight.BenchVue.Common.ApplicationBase.Model.Export;
@@ -550,12 +549,12 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Services
                 resourceSummary = appName;
             }
 
-            if (fullCaption.Equals(ConnectedTile.TileTitle))
+            if (fullCaption.Equals(currentTile.TileTitle))
             {
                 return;
             }
 
-            ConnectedTile.TileTitle = fullCaption;
+            currentTile.TileTitle = fullCaption;
             SetTileTitle(fullCaption, caption, resourceSummary);
         }
 
