@@ -14,6 +14,7 @@ using System.Threading.Tasks;
 using Keysight.BenchVue.Common.TypeSystem;
 using Keysight.BenchVue.DataManagerShared;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace Keysight.BenchVue.DataManager
 {
@@ -44,7 +45,8 @@ namespace Keysight.BenchVue.DataManagerClientInterface
         private static readonly JsonSerializerSettings FileSettings = new JsonSerializerSettings
         {
             TypeNameHandling = TypeNameHandling.Auto,
-            PreserveReferencesHandling = PreserveReferencesHandling.Objects
+            PreserveReferencesHandling = PreserveReferencesHandling.Objects,
+            SerializationBinder = new MetadataBinder()
         };
         private static readonly Dictionary<BVDocument, CancellationTokenSource> exports = new Dictionary<BVDocument, CancellationTokenSource>();
         private static DataManager.DataManager manager = new DataManager.DataManager(false);
@@ -375,6 +377,20 @@ namespace Keysight.BenchVue.DataManagerClientInterface
         #endregion
 
         #region Saved datasets
+        /// <summary>A saved file may name metadata kinds only, no other type.</summary>
+        private class MetadataBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = assemblyName == typeof(BVMetadata).Assembly.GetName().Name ? typeof(BVMetadata).Assembly.GetType(typeName) : null;
+                if (type == null || !type.IsSubclassOf(typeof(BVMetadata)))
+                {
+                    throw new JsonSerializationException("Not a metadata type: " + typeName);
+                }
+                return type;
+            }
+        }
+
         /// <summary>Writes the whole dataset to its file.</summary>
         public static void AppendToSavedDataset(DatasetHandle dataset)
         {
