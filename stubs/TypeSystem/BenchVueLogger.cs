@@ -22,7 +22,7 @@ namespace Keysight.BenchVue.Common.TypeSystem
         {
             get
             {
-                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Keysight", "BenchVue", "Logs");
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "InstrumentAppLogs");
             }
         }
 

@@ -26,22 +26,22 @@ namespace Keysight.BenchVue.Common.TypeSystem
         /// <summary>The app's settings folder, ending with a separator.</summary>
         public static string LocalApplicationDataForApp(string applicationDirectory)
         {
-            return Folder(Environment.SpecialFolder.LocalApplicationData, "Keysight", "BenchVue", applicationDirectory) + Path.DirectorySeparatorChar;
+            return Folder(Environment.SpecialFolder.LocalApplicationData, applicationDirectory) + Path.DirectorySeparatorChar;
         }
 
         public static string DatalogDirectoryForApp(string documentsDirectory)
         {
-            return Folder(Environment.SpecialFolder.MyDocuments, "BenchVue", documentsDirectory, "Data Logs");
+            return Folder(Environment.SpecialFolder.MyDocuments, documentsDirectory, "Data Logs");
         }
 
         public static string ExportDirectoryForApp(string documentsDirectory)
         {
-            return Folder(Environment.SpecialFolder.MyDocuments, "BenchVue", documentsDirectory, "Exports");
+            return Folder(Environment.SpecialFolder.MyDocuments, documentsDirectory, "Exports");
         }
 
         public static string StateFileDirectoryForApp(string documentsDirectory)
         {
-            return Folder(Environment.SpecialFolder.MyDocuments, "BenchVue", documentsDirectory, "States");
+            return Folder(Environment.SpecialFolder.MyDocuments, documentsDirectory, "States");
         }
 
         public static string GetSettingsFilename(string applicationName, string instrumentAddress, string model, string serial)
@@ -232,16 +232,16 @@ namespace Keysight.BenchVue.Common.TypeSystem
             return 0;
         }
 
-        /// <summary>The host shell's executable lives beside the app when it is installed.</summary>
+        /// <summary>The host shell is not installed here.</summary>
         public static bool DoesShellExist()
         {
-            return File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BenchVue.exe"));
+            return false;
         }
 
-        /// <summary>The host's licensing service lives beside the app when it is installed.</summary>
+        /// <summary>The host's licensing service is not installed here.</summary>
         public static bool DoesLicensingServiceExist()
         {
-            return File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LicensingService.exe"));
+            return false;
         }
 
         public static void SetForegroundWindow(Window window)
