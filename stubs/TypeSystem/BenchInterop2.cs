@@ -97,12 +97,12 @@ namespace Keysight.BenchVue.Common.TypeSystem.Interop.BenchInterop2
         public virtual void ConnectToTile() { }
         public virtual void SetTileTitle(string fullCaption, string caption, string resourceSummary) { }
 
-        public virtual void PopIn(UIElement content)
+        public void PopIn(UIElement content)
         {
             State = BenchPopInClientStates.Tabbed;
         }
 
-        public virtual UIElement PopOut()
+        public UIElement PopOut()
         {
             State = BenchPopInClientStates.Floating;
             return null;
