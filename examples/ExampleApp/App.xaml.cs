@@ -7,6 +7,7 @@ using Keysight.BenchVue.Common.ApplicationBase.Model.Export;
 using Keysight.BenchVue.Common.ApplicationBase.Model.Licensing;
 using Keysight.BenchVue.Common.ApplicationBase.Model.Screenshot;
 using Keysight.BenchVue.Common.ApplicationBase.Model.Services;
+using Keysight.BenchVue.Common.ApplicationBase.Resources;
 using Keysight.BenchVue.Common.ApplicationBase.View;
 using Keysight.BenchVue.Common.ApplicationBase.View.BottomRibbon;
 using Keysight.BenchVue.Common.ApplicationBase.ViewModel;
@@ -38,6 +39,9 @@ namespace ExampleApp
             container.RegisterType<BaseMobileManager>(new ContainerControlledLifetimeManager());
             BaseServiceLocator.Init(new DependencyResolver(container));
             AppTemplateClassFactory.Instance = new AppTemplateClassFactory();
+
+            // The suite skin and the application base's skin fragments, merged into the application resources.
+            BvAppBase_WslUtility.Initialize();
 
             BaseConstants.ApplicationDisplayName = "Example Instrument App";
             BaseAppBootstrap.OpenLog(e);
