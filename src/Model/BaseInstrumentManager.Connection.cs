@@ -1,3 +1,6 @@
+using System;
+using Keysight.BenchVue.Common.TypeSystem;
+
 namespace Keysight.BenchVue.Common.ApplicationBase.Model
 {
     /// <summary>
@@ -35,17 +38,12 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
             }
 
             IsRefreshInProgress = true;
-            BaseBlackoutManager.ShowBlackout(BaseBlackoutType.InstrumentRefresh, new BaseBlackout(BaseBlackoutType.InstrumentRefresh));
             try
             {
-                lock (InstrumentLock)
-                {
-                    RefreshUsingInstrumentService(InstrumentResource);
-                }
+                RequestBehindBlackout(BaseBlackoutType.InstrumentRefresh, RefreshUsingInstrumentService);
             }
             finally
             {
-                BaseBlackoutManager.HideBlackout(BaseBlackoutType.InstrumentRefresh);
                 IsRefreshInProgress = false;
             }
         }
@@ -61,18 +59,29 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
             }
 
             IsDeviceClearInProgress = true;
-            BaseBlackoutManager.ShowBlackout(BaseBlackoutType.DeviceClear, new BaseBlackout(BaseBlackoutType.DeviceClear));
+            try
+            {
+                RequestBehindBlackout(BaseBlackoutType.DeviceClear, DeviceClearUsingInstrumentService);
+            }
+            finally
+            {
+                IsDeviceClearInProgress = false;
+            }
+        }
+
+        private void RequestBehindBlackout(string blackoutType, Action<InstrumentResource> request)
+        {
+            BaseBlackoutManager.ShowBlackout(blackoutType, new BaseBlackout(blackoutType));
             try
             {
                 lock (InstrumentLock)
                 {
-                    DeviceClearUsingInstrumentService(InstrumentResource);
+                    request(InstrumentResource);
                 }
             }
             finally
             {
-                BaseBlackoutManager.HideBlackout(BaseBlackoutType.DeviceClear);
-                IsDeviceClearInProgress = false;
+                BaseBlackoutManager.HideBlackout(blackoutType);
             }
         }
 
