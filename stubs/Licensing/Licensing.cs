@@ -31,11 +31,6 @@ namespace Keysight.BenchVue.Common.Licensing
             _features.AddRange(features);
         }
 
-        public bool IsFeatureLicensed(AgtAppFeatureItem feature)
-        {
-            return false;
-        }
-
         public void Finish()
         {
             _features.Clear();

@@ -22,7 +22,6 @@ namespace Keysight.BenchVue.Common.Resources
     public interface IStringProvider
     {
         event LanguageChangeEventHandler LanguageChangeEvent;
-        enumLanguages Language { get; }
         void ChangeLanguage(enumLanguages language);
     }
 
@@ -30,17 +29,14 @@ namespace Keysight.BenchVue.Common.Resources
     {
         public event LanguageChangeEventHandler LanguageChangeEvent;
 
-        public enumLanguages Language { get; private set; }
-
         /// <summary>Switches the thread's UI culture to the language and tells the listeners.</summary>
         public void ChangeLanguage(enumLanguages language)
         {
-            Language = language;
             Thread.CurrentThread.CurrentUICulture = CultureOf(language);
             LanguageChangeEvent?.Invoke(language);
         }
 
-        public static CultureInfo CultureOf(enumLanguages language)
+        private static CultureInfo CultureOf(enumLanguages language)
         {
             switch (language)
             {

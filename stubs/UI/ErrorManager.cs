@@ -52,11 +52,6 @@ namespace Keysight.BenchVue.Common.UI.ErrorManager
             get { return _instance; }
         }
 
-        public IList<NotificationMessageModel> Notifications
-        {
-            get { return _notifications; }
-        }
-
         public void AddNotification(NotificationMessageModel notification)
         {
             lock (_notifications)
