@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Keysight.BenchVue.Common.ApplicationBase.IoC;
 using Keysight.BenchVue.Common.ApplicationBase.Model;
 using Keysight.BenchVue.Common.ApplicationBase.Model.DataLog;
+using Keysight.BenchVue.Common.ApplicationBase.Model.Export.BVExportTemplates;
 using Keysight.BenchVue.Common.ApplicationBase.Resources.Strings;
 using Keysight.BenchVue.Common.TypeSystem;
 using Keysight.BenchVue.DataManagerClientInterface;
 using Keysight.BenchVue.DataManagerShared;
+using Keysight.CommunicationsFabric.Protocol;
 using Xunit;
 
 namespace Keysight.BenchVue.Common.ApplicationBase.Tests
@@ -32,6 +36,25 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Tests
                 datasetHandle = DataManagerClientProxy.CreateDataset(Path.GetTempPath(), Guid.NewGuid().ToString());
                 DataManagerClientProxy.AddMetadata(datasetHandle, CustomStringMetadata.CreateCustomMetadata("Configuration", configuration));
                 LoadDatasetConfiguration();
+            }
+
+            // As Init joins the log to the settings file.
+            public void JoinSettings(BaseSettingsManager settings)
+            {
+                SubscribeToSettings(settings, "BaseDataLogManager", OnSaveSettings, OnLoadSettings);
+            }
+
+            // As a run logs after its start: the dataset is made, then each sample is processed and written.
+            public void Log(params double[] values)
+            {
+                noLatestMeasurementCount = new Dictionary<string, int>();
+                InitializeDatalog();
+                foreach (double value in values)
+                {
+                    ProcessNewData(DateTime.Now, new List<BaseDataLogTraceMeasurementData> { new BaseDataLogTraceMeasurementData { Key = "V", CurrentValue = value } });
+                    WriteNextRecord();
+                    recordWriterCompleteEvent.WaitOne();
+                }
             }
         }
 
@@ -65,6 +88,79 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Tests
             Assert.Equal(-2.5, read.LowerLimit);
             Assert.Equal(batchFile, read.BatchFilePath);
             Assert.True(read.IsBatchFile && read.IsSystemBeep && read.IsEmailNotification);
+        }
+
+        [Fact]
+        public void SettingsComeBackThroughTheSettingsFileAndOnToTheViewModel()
+        {
+            var app = new TestApp();
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "settings.json");
+            var saved = new DataLog
+            {
+                DatalogStartCondition = DatalogStartConditions.AtTime, IsCustomSampleRateEnabled = true, DatalogSampleRate = 0.25,
+                DatalogEndCondition = DatalogEndConditions.Duration, DatalogDuration = TimeSpan.FromSeconds(90), WarnOnTimingFailure = false,
+                StopOnTimingFailure = true, IsLimitEnabled = true, SelectedLimitTraceKey = "V", LowerLimit = -2.5, LowerLimitOverload = true,
+                UpperLimit = 7, IsSystemBeep = true, IsEmailNotification = true, IsBatchFile = true, BatchFilePath = @"C:\run.bat"
+            };
+            saved.BaseInstrumentManager.InstrumentResource = new InstrumentResource { Instrument = new Instrument { ModelNumber = "M" } };
+            var writer = new SettingsManager();
+            saved.JoinSettings(writer);
+            // Saved before anything read the log's file name.
+            writer.Write(file);
+
+            var read = new DataLog();
+            var reader = new SettingsManager();
+            read.JoinSettings(reader);
+            ArgMap handedOn = null;
+            read.LoadSettings += (s, e) => handedOn = e.LoadObject;
+            reader.Read(file);
+
+            Assert.Empty(app.Notifications);
+            Assert.Same(reader.LoadObject["BaseDataLogManager"], handedOn);
+            Assert.Equal("M Data Log", read.DatalogFilename.TestName);
+            Assert.Equal(DatalogStartConditions.AtTime, read.DatalogStartCondition);
+            Assert.Equal(0.25, read.DatalogSampleRate);
+            Assert.Equal(DatalogEndConditions.Duration, read.DatalogEndCondition);
+            Assert.Equal(TimeSpan.FromSeconds(90), read.DatalogDuration);
+            Assert.True(read.IsCustomSampleRateEnabled && !read.WarnOnTimingFailure && read.StopOnTimingFailure);
+            Assert.Equal("V", read.SelectedLimitTraceKey);
+            Assert.Equal(-2.5, read.LowerLimit);
+            Assert.Equal(7, read.UpperLimit);
+            Assert.True(read.LowerLimitOverload && !read.UpperLimitOverload);
+            Assert.True(read.IsSystemBeep && read.IsEmailNotification && read.IsBatchFile);
+            Assert.Equal(@"C:\run.bat", read.BatchFilePath);
+            // Limit testing needs the Pro licence, which the licence manager refuses.
+            Assert.False(read.IsLimitEnabled);
+        }
+
+        [Fact]
+        public void ACsvExportWritesTheLoggedValues()
+        {
+            var app = new TestApp();
+            var log = new DataLog
+            {
+                StartTime = DateTime.Now,
+                Traces = new List<BaseDatalogTrace> { new BaseDatalogTrace { Key = "V", IsChecked = true, Units = new Units.UnitsSingle(UnitEnum.VAL_UNIT_V, 1) } }
+            };
+            log.BaseInstrumentManager.InstrumentResource = new InstrumentResource { Instrument = new Instrument { ModelNumber = "M" } };
+            log.DatalogFilename.TestName = Guid.NewGuid().ToString();
+            app.Container.RegisterInstance(typeof(BaseDataLogManager), null, log, new Microsoft.Practices.Unity.ContainerControlledLifetimeManager());
+            log.Log(1.5, -2.25, 3);
+            string csv = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".csv");
+
+            DataManagerClientProxy.Export(BVExportTemplateFactory.GetBVExportTemplate(BenchInteropExportTargets.Csv, new ExportDataPreference1 { FileNameWithPath = csv }, false));
+
+            string[] rows = null;
+            TestApp.WaitFor(() =>
+            {
+                // Opening the file before the export has opened it would keep the export from it.
+                if (!File.Exists(csv) || new FileInfo(csv).Length == 0) return false;
+                try { rows = File.ReadAllLines(csv); } catch (IOException) { return false; }
+                return rows.Length > 0 && rows.Last().EndsWith(",3");
+            });
+            Assert.Contains("Model,M", rows);
+            Assert.Equal(new[] { "Time (s),V (V)", ",1.5", ",-2.25", ",3" }, rows.Skip(rows.Length - 4).Select(r => r.StartsWith("Time") ? r : r.Substring(r.IndexOf(','))));
+            File.Delete(csv);
         }
 
         [Fact]

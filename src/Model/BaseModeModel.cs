@@ -1,6 +1,7 @@
 using System;
 using Keysight.BenchVue.Common.TypeSystem;
 using Keysight.BenchVue.Common.TypeSystem.Interop.BenchInterop2;
+using Keysight.CommunicationsFabric.Protocol;
 
 namespace Keysight.BenchVue.Common.ApplicationBase.Model
 {
@@ -49,6 +50,28 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
         protected void RaiseSaveSettings(SettingsSaveObjectEventArgs e)
         {
             SaveSettings?.Invoke(this, e);
+        }
+
+        /// <summary>
+        /// Keeps this mode's settings in the application's settings file, in a section of their own:
+        /// each time the settings manager saves or loads, save fills or load reads the section, and
+        /// SaveSettings or LoadSettings then hands the same section on to the mode's view model.
+        /// </summary>
+        protected void SubscribeToSettings(BaseSettingsManager settingsManager, string section, Action<ArgMap> save, Action<ArgMap> load)
+        {
+            settingsManager.SaveSettings += (sender, e) =>
+            {
+                ArgMap settingsMap = new ArgMap();
+                save(settingsMap);
+                RaiseSaveSettings(new SettingsSaveObjectEventArgs { SaveObject = settingsMap });
+                e.SaveObject[section] = settingsMap;
+            };
+            settingsManager.LoadSettings += (sender, e) =>
+            {
+                var settingsMap = (ArgMap)e.LoadObject[section];
+                load(settingsMap);
+                RaiseLoadSettings(new SettingsLoadObjectEventArgs { LoadObject = settingsMap });
+            };
         }
 
         /// <summary>

@@ -50,6 +50,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View
         /// </summary>
         public BaseMainContent()
         {
+            BaseServiceLocator.BaseExportManager.CreateImageForExportRequest += (sender, e) => OnCreateImageForExportRequest(e);
         }
 
         #endregion Constructor

@@ -487,7 +487,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel
 						if (exportInfo.IsCancelVisible)
                         {
                             System.Collections.ObjectModel.ObservableCollection<object> ap = new System.Collections.ObjectModel.ObservableCollection<object>();
-                            ap.Add(new BlackoutMenuOptionViewModel(Common.Resources.Resources.CommonStrings.LBL_Cancel, CancelExportCommand, true));
+                            ap.Add(new BlackoutMenuOptionViewModel(Common.Resources.Resources.CommonStrings.LBL_Cancel, CancelLoadDataLogFileCommand, true));
                             vm.BlackoutActionOptions = ap;
                         }
 
@@ -627,5 +627,29 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel
         }
 
         #endregion
+
+		#region Command - CancelLoadDataLogFileCommand
+
+		protected ICommand _CancelLoadDataLogFileCommand;
+		public ICommand CancelLoadDataLogFileCommand
+		{
+			get
+			{
+				if (_CancelLoadDataLogFileCommand == null)
+				{
+					_CancelLoadDataLogFileCommand = new RelayCommand(
+						param => HandleCancelLoadDataLogFileCommand()
+						);
+				}
+				return _CancelLoadDataLogFileCommand;
+			}
+		}
+
+		public virtual void HandleCancelLoadDataLogFileCommand()
+		{
+			BaseServiceLocator.BaseDataLogManager.CancelLoadDataset();
+		}
+
+		#endregion
     }
 }

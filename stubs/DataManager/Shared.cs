@@ -130,7 +130,8 @@ namespace Keysight.BenchVue.DataManagerShared
     public enum UnitEnum
     {
         VAL_UNIT_UNDEFINED,
-        VAL_UNIT_S
+        VAL_UNIT_S,
+        VAL_UNIT_V
     }
 
     /// <summary>The unit of a trace's values, kept in its metadata.</summary>
@@ -142,7 +143,7 @@ namespace Keysight.BenchVue.DataManagerShared
 
         public string GetAbbreviatedDisplayString(int index = 0)
         {
-            return unit == UnitEnum.VAL_UNIT_S ? "s" : "";
+            return unit == UnitEnum.VAL_UNIT_S ? "s" : unit == UnitEnum.VAL_UNIT_V ? "V" : "";
         }
 
         public override string ToString() { return GetAbbreviatedDisplayString(); }

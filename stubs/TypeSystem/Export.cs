@@ -40,7 +40,7 @@ namespace Keysight.BenchVue.Common.TypeSystem
         public BenchInteropExportTargets ExportTarget { get; set; }
         public string ExportDirectoryPath { get; set; }
         public string FileNameWithPath { get; set; }
-        public string ColumnSeparator { get; set; }
+        public string ColumnSeparator { get; set; } = ",";
         public bool IsOverwriteFile { get; set; }
         public bool IsIncludeSetupInfo { get; set; }
     }

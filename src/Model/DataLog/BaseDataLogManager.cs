@@ -123,6 +123,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 
 			BaseInstrumentManager = baseInstrumentManager;
 			BaseInstrumentManager.ConnectionStateChanged += InstrumentManager_InstrumentConnectionStateChanged;
+			SubscribeToSettings(BaseServiceLocator.BaseSettingsManager, "BaseDataLogManager", OnSaveSettings, OnLoadSettings);
 		}
 
 		public virtual void OnServiceConnected()
@@ -336,7 +337,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 
 		protected virtual void OnSaveSettings(Keysight.CommunicationsFabric.Protocol.ArgMap settings)
 		{
-			settings["Filename"] = _DatalogFilename.SaveStateToJSON();
+			settings["Filename"] = DatalogFilename.SaveStateToJSON();
 			settings["DatalogStartCondition"] = (int)DatalogStartCondition;
 			settings["IsCustomSampleRateEnabled"] = IsCustomSampleRateEnabled;
 			settings["DatalogSampleRate"] = DatalogSampleRate;

@@ -59,6 +59,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Screenshot
             this.BaseSettingsManager = baseSettingsManager;
             this.BaseViewManager = baseViewManager;
             this.BaseExportManager = baseExportManager;
+            SubscribeToSettings(baseSettingsManager, "BaseScreenshotManager", OnSaveSettings, OnLoadSettings);
         }
 
         public BaseScreenshotManager()

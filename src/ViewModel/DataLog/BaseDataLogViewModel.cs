@@ -126,6 +126,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel.DataLog
       BaseDataLogManager.RunControlEvent += DataLogManager_RunControlEvent;
       BaseDataLogManager.ModeAppeared += DataLogManager_ModeAppearedEvent;
       BaseDataLogManager.DataViewerLoadCompleted += DataLogManager_DataViewerLoadCompleted;
+      BaseDataLogManager.SaveSettings += (sender, e) => OnSaveSettings(e.SaveObject);
+      BaseDataLogManager.LoadSettings += (sender, e) => OnLoadSettings(e.LoadObject);
 
       BaseServiceLocator.BaseInstrumentManager.ConnectionStateChanged += InstrumentManager_InstrumentConnectionStateChanged;
       BaseDataLogManager.LicensesChanged += BaseDataLogManager_LicensesChanged;

@@ -2,6 +2,7 @@
  * Screenshot mode names itself "Screenshot" in the mode header and holds the file-name editor. Its
  * hooks for language changes and settings persistence are empty, and subclasses extend them.
  */
+using Keysight.BenchVue.Common.ApplicationBase.IoC;
 using Keysight.BenchVue.Common.ApplicationBase.ViewModel;
 using Keysight.BenchVue.Common.UI.Controls;
 using Keysight.CommunicationsFabric.Protocol;
@@ -15,6 +16,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel.Screenshot
         public BaseScreenshotViewModel()
         {
             ApplicationMode = "Screenshot";
+            BaseServiceLocator.BaseScreenshotManager.SaveSettings += (sender, e) => OnSaveSettings(e.SaveObject);
+            BaseServiceLocator.BaseScreenshotManager.LoadSettings += (sender, e) => OnLoadSettings(e.LoadObject);
         }
 
         public FilenameViewModel FilenameViewModel
