@@ -149,8 +149,8 @@ namespace Keysight.BenchVue.Common.ChartControl
 
 namespace Keysight.BenchVue.Common.ChartControl.View.Composite
 {
-    /// <summary>The data log chart's view.</summary>
-    public class DatalogChartCommon
+    /// <summary>The data log chart's view; drawing is the suite's, so it shows nothing.</summary>
+    public class DatalogChartCommon : System.Windows.Controls.Control
     {
     }
 }

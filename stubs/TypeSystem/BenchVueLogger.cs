@@ -1,5 +1,6 @@
 // Stand-in for the suite's logger (Keysight.BenchVue.Common.TypeSystem): appends time-stamped lines
-// to "<ApplicationLogName>.log" in the user's local application data folder.
+// to "<ApplicationLogName>.log" (a character no file name may hold made '_') in the user's local
+// application data folder.
 using System;
 using System.IO;
 
@@ -71,6 +72,10 @@ namespace Keysight.BenchVue.Common.TypeSystem
                 {
                     Directory.CreateDirectory(LogDirectory);
                     string name = string.IsNullOrEmpty(ApplicationLogName) ? "Application" : ApplicationLogName;
+                    foreach (char c in Path.GetInvalidFileNameChars())
+                    {
+                        name = name.Replace(c, '_');
+                    }
                     _writer = new StreamWriter(Path.Combine(LogDirectory, name + ".log"), true) { AutoFlush = true };
                 }
                 _writer.WriteLine("{0:yyyy-MM-dd HH:mm:ss.fff} [{1}] {2}", DateTime.Now, level, message);

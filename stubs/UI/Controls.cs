@@ -2,10 +2,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
+using System.Windows.Media;
 using Keysight.BenchVue.Common.TypeSystem;
 
 namespace Keysight.BenchVue.Common.UI.Controls
@@ -86,7 +89,7 @@ namespace Keysight.BenchVue.Common.UI.Controls
         public Visibility LicenseUpgradeVisibility { get; set; }
     }
 
-    /// <summary>The overlay a view shows over itself while it is blacked out; its look is the suite's.</summary>
+    /// <summary>The overlay a view shows over itself while it is blacked out; the stand-in skin gives it a plain look.</summary>
     public class AppBlackoutOverlay : Control
     {
         public static readonly DependencyProperty TitleProperty = DependencyProperty.Register("Title", typeof(string), typeof(AppBlackoutOverlay));
@@ -118,8 +121,36 @@ namespace Keysight.BenchVue.Common.UI.Controls
         public bool IsCancel { get; private set; }
     }
 
+    /// <summary>The suite's notification pop-up, plain: the messages it is given and a button that clears them.</summary>
     public class NotificationsPopup : Popup
     {
+        public static readonly DependencyProperty NotificationsProperty = DependencyProperty.Register("Notifications", typeof(IEnumerable), typeof(NotificationsPopup));
+        public static readonly DependencyProperty ClearCommandProperty = DependencyProperty.Register("ClearCommand", typeof(ICommand), typeof(NotificationsPopup));
+
+        public NotificationsPopup()
+        {
+            StaysOpen = false;
+            var list = new ItemsControl { DisplayMemberPath = "Message" };
+            list.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("Notifications") { Source = this });
+            var clear = new Button { Content = "Clear", HorizontalAlignment = HorizontalAlignment.Right, Margin = new Thickness(0, 5, 0, 0) };
+            clear.SetBinding(ButtonBase.CommandProperty, new Binding("ClearCommand") { Source = this });
+            var panel = new StackPanel { MinWidth = 200 };
+            panel.Children.Add(list);
+            panel.Children.Add(clear);
+            Child = new Border { Background = Brushes.White, BorderBrush = Brushes.Gray, BorderThickness = new Thickness(1), Padding = new Thickness(5), Child = panel };
+        }
+
+        public IEnumerable Notifications
+        {
+            get { return (IEnumerable)GetValue(NotificationsProperty); }
+            set { SetValue(NotificationsProperty, value); }
+        }
+
+        public ICommand ClearCommand
+        {
+            get { return (ICommand)GetValue(ClearCommandProperty); }
+            set { SetValue(ClearCommandProperty, value); }
+        }
     }
 
     /// <summary>The suite's busy indicator.</summary>
@@ -138,32 +169,70 @@ namespace Keysight.BenchVue.Common.UI.Controls
     }
 
     /// <summary>
-    /// The suite's instrument connection view model. Finding instruments is the host's: here none
-    /// are found, so nothing is selected and Connect is never clicked.
+    /// The suite's instrument connection view model. Finding instruments is the host's, and the host
+    /// has none here; simulated (demo mode), it finds one simulated instrument of each filtered class.
+    /// Connect, once an instrument is selected, raises ConnectClicked.
     /// </summary>
     public class InstrumentConnectionHelperViewModel : ViewModelBase
     {
         private readonly List<string> _instrumentClassFilters = new List<string>();
+        private ICommand _connectCommand;
 
         public InstrumentConnectionHelperViewModel(bool isSimulated)
         {
             IsSimulated = isSimulated;
+            Instruments = new ObservableCollection<InstrumentViewModel>();
         }
 
         public event EventHandler ConnectClicked;
 
         public bool IsSimulated { get; private set; }
+        public ObservableCollection<InstrumentViewModel> Instruments { get; private set; }
         public InstrumentViewModel SelectedInstrument { get; set; }
+
+        public ICommand ConnectCommand
+        {
+            get
+            {
+                return _connectCommand ?? (_connectCommand = new RelayCommand(
+                    param => ConnectClicked?.Invoke(this, EventArgs.Empty), param => SelectedInstrument != null));
+            }
+        }
 
         public void AddInstrumentClassFilter(string instrumentClass)
         {
             _instrumentClassFilters.Add(instrumentClass);
+            if (IsSimulated)
+            {
+                var resource = new InstrumentResource { ResourceDescriptor = "SIM::" + instrumentClass + "::INSTR" };
+                Instruments.Add(new InstrumentViewModel { Model = new InstrumentListItemModel { RelatedResources = new List<InstrumentResource> { resource } } });
+            }
         }
 
         public void Destroy()
         {
             _instrumentClassFilters.Clear();
+            Instruments.Clear();
             SelectedInstrument = null;
+        }
+    }
+
+    /// <summary>The suite's instrument connection view, plain: the instruments found and a Connect button.</summary>
+    public class InstrumentConnectionView : UserControl
+    {
+        public InstrumentConnectionView()
+        {
+            Background = SystemColors.WindowBrush;
+            var list = new ListBox { DisplayMemberPath = "Model.RelatedResources[0].ResourceDescriptor", MinHeight = 100 };
+            list.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("Instruments"));
+            list.SetBinding(Selector.SelectedItemProperty, new Binding("SelectedInstrument") { Mode = BindingMode.TwoWay });
+            var connect = new Button { Content = "Connect", MinWidth = 80, HorizontalAlignment = HorizontalAlignment.Right, Margin = new Thickness(0, 8, 0, 0) };
+            connect.SetBinding(ButtonBase.CommandProperty, new Binding("ConnectCommand"));
+            var panel = new StackPanel { Margin = new Thickness(12), MaxWidth = 480, VerticalAlignment = VerticalAlignment.Center };
+            panel.Children.Add(new TextBlock { Text = "Instruments" });
+            panel.Children.Add(list);
+            panel.Children.Add(connect);
+            Content = panel;
         }
     }
 

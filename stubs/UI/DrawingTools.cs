@@ -1,5 +1,6 @@
 // Stand-in for the suite's drawing tools: the canvas that annotations are drawn on over a
-// screenshot, and its tool bar. Drawing is the suite's; the canvas saves what it shows.
+// screenshot, and its tool bar. Drawing is the suite's; the canvas saves what it shows with the
+// screenshot under it.
 using System;
 using System.IO;
 using System.Windows;
@@ -52,11 +53,15 @@ namespace Keysight.BenchVue.Common.UI.Controls.DrawingTools
             Clip = new RectangleGeometry(new Rect(RenderSize));
         }
 
-        /// <summary>Renders the canvas to the clipboard or to a file in the given format.</summary>
+        /// <summary>
+        /// Renders the canvas with the screenshot under it (its parent) to the clipboard or to a file in
+        /// the given format.
+        /// </summary>
         public bool SaveTo(EnumSaveTo target, string path, ImageFileFormat format)
         {
-            RenderTargetBitmap bitmap = new RenderTargetBitmap((int)ActualWidth, (int)ActualHeight, 96d, 96d, PixelFormats.Pbgra32);
-            bitmap.Render(this);
+            FrameworkElement shown = VisualTreeHelper.GetParent(this) as FrameworkElement ?? this;
+            RenderTargetBitmap bitmap = new RenderTargetBitmap((int)shown.ActualWidth, (int)shown.ActualHeight, 96d, 96d, PixelFormats.Pbgra32);
+            bitmap.Render(shown);
             if (target == EnumSaveTo.ToClipBoard)
             {
                 Clipboard.SetImage(bitmap);

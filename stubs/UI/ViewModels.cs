@@ -1,5 +1,6 @@
 // Stand-in for the suite's common view models (Keysight.BenchVue.Common.UI.ViewModels): the state
-// of the bottom ribbon's buttons, pop-ups and notification list, and the hooks its buttons call.
+// of the bottom ribbon's buttons, pop-ups and notification list, and the commands of the hooks its
+// buttons call.
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
@@ -15,7 +16,8 @@ namespace Keysight.BenchVue.Common.UI.ViewModels
         private bool _saveEnabled, _loadEnabled, _exportEnabled, _settingEnabled, _mobileEnabled, _mobileOn;
         private bool _notificationPopupOpen, _exportPopupOpen, _savePopupOpen;
         private BenchVueAutomationProperty _stateAutomationPayload, _datalogAutomationPayload, _exportAutomationPayload;
-        private ICommand _aboutBoxCommand, _pauseInstrumentCommunicationCommand;
+        private ICommand _aboutBoxCommand, _pauseInstrumentCommunicationCommand, _playPauseCommand, _saveStateCommand, _loadStateCommand;
+        private ICommand _exportOpenCommand, _notificationCommand, _clearNotificationsCommand, _toggleMobileCommand;
 
         /// <summary>The ribbon's buttons start enabled; the app disables them while they cannot be used.</summary>
         public CommonBottomRibbonViewModel()
@@ -53,6 +55,41 @@ namespace Keysight.BenchVue.Common.UI.ViewModels
         public ICommand PauseInstrumentCommunicationCommand
         {
             get { return _pauseInstrumentCommunicationCommand ?? (_pauseInstrumentCommunicationCommand = new RelayCommand(param => PauseInstrumentCommunicationClicked())); }
+        }
+
+        public ICommand PlayPauseCommand
+        {
+            get { return _playPauseCommand ?? (_playPauseCommand = new RelayCommand(param => PlayPauseClicked())); }
+        }
+
+        public ICommand SaveStateCommand
+        {
+            get { return _saveStateCommand ?? (_saveStateCommand = new RelayCommand(param => SaveStateClicked())); }
+        }
+
+        public ICommand LoadStateCommand
+        {
+            get { return _loadStateCommand ?? (_loadStateCommand = new RelayCommand(param => LoadStateClicked())); }
+        }
+
+        public ICommand ExportOpenCommand
+        {
+            get { return _exportOpenCommand ?? (_exportOpenCommand = new RelayCommand(param => ExportOpenClicked())); }
+        }
+
+        public ICommand NotificationCommand
+        {
+            get { return _notificationCommand ?? (_notificationCommand = new RelayCommand(param => NotificationClicked())); }
+        }
+
+        public ICommand ClearNotificationsCommand
+        {
+            get { return _clearNotificationsCommand ?? (_clearNotificationsCommand = new RelayCommand(param => ClearNotificationsClicked())); }
+        }
+
+        public ICommand ToggleMobileCommand
+        {
+            get { return _toggleMobileCommand ?? (_toggleMobileCommand = new RelayCommand(param => ToggleMobileClicked())); }
         }
 
         public void AddNotification(NotificationMessageModel notification)

@@ -119,7 +119,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View.Screenshot
 
 		protected virtual void ScreenshotManager_NewScreenImageReady(object sender, NewImageEventArgs e)
 		{
-            Utility.BeginInvokeSafe(() => { this.DrawingCanvas.DeleteAll(); });
+            Utility.BeginInvokeSafe(() => { this.DrawingCanvas.DeleteAll(); this.imageBackground.Source = e.NewScreen; });
 		}
 
         protected virtual void imageBackground_SizeChanged(object sender, SizeChangedEventArgs e)
