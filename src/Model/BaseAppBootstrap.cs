@@ -75,6 +75,11 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
             {
                 BenchVueLogger.Instance.Log("[BaseAppBootstrap] OnStartup Begin"); 
 
+                if (Application.Current != null)
+                {
+                    Application.Current.DispatcherUnhandledException += Current_DispatcherUnhandledException;
+                }
+
                 CommandLineArgumentsHelper commandLineArgs = null;
                 if (startupEventArgs.Args.Length > 0)
                 {
