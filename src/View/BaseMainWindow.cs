@@ -101,6 +101,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View
 
             MainMessageBus.Instance.Bus.Subscribe<ApplicationPopInMessage>(HandleApplicationPopIn);
             MainMessageBus.Instance.Bus.Subscribe<ApplicationPopOutMessage>(HandleApplicationPopOut);
+            MainMessageBus.Instance.Bus.Subscribe<ApplicationKillMessage>(HandleApplicationKill);
 
             Closing += BenchVueAppMainWindow_Closing;
             Loaded += BenchVueAppMainWindow_Loaded;
@@ -259,6 +260,11 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View
         protected virtual void HandleApplicationPopOut(ApplicationPopOutMessage message)
         {
             Dispatcher.BeginInvoke((Action) (() => { PopOut(false); }));
+        }
+
+        protected virtual void HandleApplicationKill(ApplicationKillMessage message)
+        {
+            Dispatcher.BeginInvoke((Action) (() => { BaseAppManager.CloseApplication(); }));
         }
 
         #endregion Protected Event Handlers to Event Messages

@@ -49,13 +49,48 @@ namespace Keysight.BenchVue.Common.UI.Controls
         }
     }
 
-    /// <summary>The suite's dialog window; its button row is the suite's, here only its properties.</summary>
+    /// <summary>
+    /// The suite's dialog window. Where the Default buttons are asked for, a plain row shows below the content:
+    /// OK (closes with true once OnOK agrees), Cancel, and Help (the HelpCommand) where HelpButtonVisible is set.
+    /// </summary>
     public class BenchVueDialogWindow : Window
     {
         public static readonly DependencyProperty HelpCommandProperty = DependencyProperty.Register("HelpCommand", typeof(ICommand), typeof(BenchVueDialogWindow));
 
         public BenchVueDialogButtonOptions BenchVueDialogButton { get; set; }
         public bool HelpButtonVisible { get; set; }
+
+        /// <summary>OK was pressed; false keeps the dialog open.</summary>
+        protected virtual bool OnOK()
+        {
+            return true;
+        }
+
+        private void AddButtons()
+        {
+            if (BenchVueDialogButton != BenchVueDialogButtonOptions.Default)
+            {
+                return;
+            }
+            var ok = new Button { Content = "OK", IsDefault = true, MinWidth = 80, Margin = new Thickness(4) };
+            ok.Click += (s, e) => { if (OnOK()) DialogResult = true; };
+            var buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
+            buttons.Children.Add(ok);
+            buttons.Children.Add(new Button { Content = "Cancel", IsCancel = true, MinWidth = 80, Margin = new Thickness(4) });
+            if (HelpButtonVisible)
+            {
+                var help = new Button { Content = "Help", MinWidth = 80, Margin = new Thickness(4) };
+                help.SetBinding(ButtonBase.CommandProperty, new Binding("HelpCommand") { Source = this });
+                buttons.Children.Add(help);
+            }
+            object content = Content;
+            Content = null;
+            var panel = new DockPanel();
+            DockPanel.SetDock(buttons, Dock.Bottom);
+            panel.Children.Add(buttons);
+            panel.Children.Add(new ContentControl { Content = content });
+            Content = panel;
+        }
 
         /// <summary>Asks the question in a message box; true for Yes (or OK).</summary>
         public static bool ShowDialog(string title, string message, BenchVueDialogButtonOptions buttons, bool isPoppedIn)
@@ -67,12 +102,14 @@ namespace Keysight.BenchVue.Common.UI.Controls
 
         public bool? ShowDialogModal(bool isPoppedIn)
         {
+            AddButtons();
             return ShowDialog();
         }
 
         public bool? ShowDialogModal(Window owner)
         {
             Owner = owner;
+            AddButtons();
             return ShowDialog();
         }
     }

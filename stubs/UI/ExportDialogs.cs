@@ -1,5 +1,6 @@
 // Stand-in for the suite's export dialogs (Keysight.BenchVue.Common.UI.Controls): the settings an app
-// gives a dialog, and plain dialogs asking for the folder and the file name of a data or screen export.
+// gives a dialog, and plain dialogs asking for the folder and the file name of a data or screen export
+// (their OK and Cancel are the dialog window's row).
 using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.IO;
@@ -38,7 +39,13 @@ namespace Keysight.BenchVue.Common.UI.Controls
         public AppExportContext ExportContextObj { get; private set; }
         public GenericExportDialogSettings Settings { get; private set; }
         public ImageFormat SelectedImageFileType { get; set; }
-        public string FileName { get; set; }
+
+        private string _fileName;
+        public string FileName
+        {
+            get { return _fileName; }
+            set { _fileName = value; RaiseChanged(() => FileName); }
+        }
 
         public string ExportDirectory
         {
@@ -63,10 +70,23 @@ namespace Keysight.BenchVue.Common.UI.Controls
             FileName = filenameModel.Filename;
         }
 
-        /// <summary>Called when the user accepts the dialog: the chosen file becomes the export's file.</summary>
-        public void Accept()
+        /// <summary>
+        /// Called when the user accepts the dialog: the chosen folder is made where it is missing, and the chosen
+        /// file becomes the export's file; an existing one only when the user agrees to replace it.
+        /// </summary>
+        public bool Accept()
         {
+            Directory.CreateDirectory(ExportDirectory);
+            if (File.Exists(FullFileName))
+            {
+                if (!BenchVueDialogWindow.ShowDialog("Export", FullFileName + " already exists. Replace it?", BenchVueDialogButtonOptions.YesNo, false))
+                {
+                    return false;
+                }
+                ExportContextObj.ExportPreferences.IsOverwriteFile = true;
+            }
             ExportContextObj.ExportPreferences.FileNameWithPath = FullFileName;
+            return true;
         }
 
         private string Extension()
@@ -109,17 +129,15 @@ namespace Keysight.BenchVue.Common.UI.Controls
                     panel.Children.Add(new TextBlock { Text = entry.Key + " " + entry.Value });
                 }
             }
-            var ok = new Button { Content = "OK", IsDefault = true, MinWidth = 80 };
-            ok.Click += (s, e) => { ViewModel.Accept(); DialogResult = true; };
-            var cancel = new Button { Content = "Cancel", IsCancel = true, MinWidth = 80 };
-            var buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
-            buttons.Children.Add(ok);
-            buttons.Children.Add(cancel);
-            panel.Children.Add(buttons);
             Content = panel;
         }
 
         public GenericExportDialogViewModel ViewModel { get; private set; }
+
+        protected override bool OnOK()
+        {
+            return ViewModel.Accept();
+        }
 
         public void SetOwner(bool isPoppedIn)
         {
@@ -131,7 +149,7 @@ namespace Keysight.BenchVue.Common.UI.Controls
 
         private static FrameworkElement Bound(FrameworkElement element, DependencyProperty property, string path)
         {
-            element.SetBinding(property, new Binding(path) { Mode = BindingMode.TwoWay });
+            element.SetBinding(property, new Binding(path) { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
             return element;
         }
     }
