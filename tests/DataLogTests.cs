@@ -134,6 +134,25 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Tests
         }
 
         [Fact]
+        public void ALogSavedBeforeAnyInstrumentKeepsItsNumberedNameOnceOneConnects()
+        {
+            var app = new TestApp();
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "settings.json");
+            var writer = new SettingsManager();
+            new DataLog().JoinSettings(writer);
+            writer.Write(file);
+
+            var read = new DataLog();
+            var reader = new SettingsManager();
+            read.JoinSettings(reader);
+            reader.Read(file);
+            string model = Guid.NewGuid().ToString();
+            read.BaseInstrumentManager.InstrumentResource = new InstrumentResource { Instrument = new Instrument { ModelNumber = model } };
+
+            Assert.Equal(model + " Data Log_1", read.DatalogFilename.Filename);
+        }
+
+        [Fact]
         public void ACsvExportWritesTheLoggedValues()
         {
             var app = new TestApp();

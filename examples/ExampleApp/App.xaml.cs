@@ -69,6 +69,8 @@ namespace ExampleApp
             RegisterMode(viewManager, BaseServiceLocator.BaseDataLogManager, dataLogViewModel, new BaseDataLogSettingsView(), dataLogViewModel.ChartControl);
             var screenshotViewModel = new BaseScreenshotViewModel { HeaderText = BaseStrings.Screenshot_HeaderText };
             RegisterMode(viewManager, BaseServiceLocator.BaseScreenshotManager, screenshotViewModel, new BaseScreenshotStartControls(), new BaseScreenshotLargeImageControl());
+            // The example's instrument gives a new screen at each capture, so its screen can be captured repeatedly.
+            BaseServiceLocator.BaseScreenshotManager.AutoRefreshFeatureAvailable = true;
 
             // A tab per mode: choosing a tab sets the app's mode, and the tab follows the app's mode.
             var modeTabs = new BaseLargeModeTabControl();

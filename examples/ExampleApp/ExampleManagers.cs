@@ -46,6 +46,16 @@ namespace ExampleApp
             }
         }
 
+        /// <summary>
+        /// The connection view chose the instrument: its settings are loaded, as a start naming it with -address
+        /// loads them, before it is connected.
+        /// </summary>
+        public override void OnInstrumentConnectionViewCompleted()
+        {
+            BaseSettingsManager.Load();
+            base.OnInstrumentConnectionViewCompleted();
+        }
+
         /// <summary>Play starts the shown mode's run: a data log, or a screen capture.</summary>
         public override void PlayPressed()
         {

@@ -319,6 +319,9 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 				else if (_DatalogFilename == null)
 				{
 					_DatalogFilename = new FilenameModel();
+					_DatalogFilename.IncludeDate = _fileName_IncludeDate;
+					_DatalogFilename.IncludeTime = _fileName_IncludeTime;
+					_DatalogFilename.IncludeTestNumber = _fileName_IncludeTestNumber;
 				}
 				return _DatalogFilename;
 			}
