@@ -72,10 +72,15 @@ namespace Keysight.BenchVue.Common.UI.Controls
 
         /// <summary>
         /// Called when the user accepts the dialog: the chosen folder is made where it is missing, and the chosen
-        /// file becomes the export's file; an existing one only when the user agrees to replace it.
+        /// file becomes the export's file; an existing one only when the user agrees to replace it. A folder that
+        /// is not a valid path is left to the exporter, which tells the user.
         /// </summary>
         public bool Accept()
         {
+            if (!Utility.IsValidDirectoryPath(ExportDirectory))
+            {
+                return true;
+            }
             Directory.CreateDirectory(ExportDirectory);
             if (File.Exists(FullFileName))
             {
