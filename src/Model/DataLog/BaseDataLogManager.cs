@@ -298,7 +298,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 				if (!_CreatedDatalogFilenameBasedOnInstrument
 					&& BaseInstrumentManager.InstrumentResource != null)
 				{
-					_DatalogFilename = new FilenameModel();
+					_DatalogFilename = NewDatalogFilename();
 					if (_filename_defaultName == null)
 					{
 						_DatalogFilename.TestName = BaseInstrumentManager.InstrumentResource.Instrument.ModelNumber + " Data Log";
@@ -308,9 +308,6 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 						_DatalogFilename.TestName = _filename_defaultName;
 					}
 
-					_DatalogFilename.IncludeDate = _fileName_IncludeDate;
-					_DatalogFilename.IncludeTime = _fileName_IncludeTime;
-					_DatalogFilename.IncludeTestNumber = _fileName_IncludeTestNumber;
 					_DatalogFilename.CompileFilename(true);
 					EnsureUniqueFilename();
 
@@ -318,13 +315,20 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 				}
 				else if (_DatalogFilename == null)
 				{
-					_DatalogFilename = new FilenameModel();
-					_DatalogFilename.IncludeDate = _fileName_IncludeDate;
-					_DatalogFilename.IncludeTime = _fileName_IncludeTime;
-					_DatalogFilename.IncludeTestNumber = _fileName_IncludeTestNumber;
+					_DatalogFilename = NewDatalogFilename();
 				}
 				return _DatalogFilename;
 			}
+		}
+
+		/// <summary>A new log file name with the include-date, include-time and test-number choices.</summary>
+		private FilenameModel NewDatalogFilename()
+		{
+			FilenameModel filename = new FilenameModel();
+			filename.IncludeDate = _fileName_IncludeDate;
+			filename.IncludeTime = _fileName_IncludeTime;
+			filename.IncludeTestNumber = _fileName_IncludeTestNumber;
+			return filename;
 		}
 
 		public event EventHandler DataViewerLoadCompleted;
