@@ -70,7 +70,19 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Tests
 
             Assert.False(BaseServiceLocator.BaseExportManager.IsExportInProgress);
             Assert.Equal(new[] { "show ExportInProgress", "hide ExportInProgress" }, app.Blackouts);
-            Assert.Contains(app.Notifications, n => n.Notification.Message == "disk full");
+            Assert.Single(app.Notifications, n => n.Notification.Message == "disk full");
+        }
+
+        [Fact]
+        public void ALocalExportIsInProgressFromTheHostsStartUntilItsEnd()
+        {
+            var export = BaseServiceLocator.BaseExportManager;
+
+            bench.NotifyExportStatus(new BVExportStatusNotification(ExportActionEnum.ExportStarted, true, null));
+            Assert.True(export.IsExportInProgress);
+            bench.NotifyExportStatus(new BVExportStatusNotification(ExportActionEnum.ExportCompleted, true, null));
+
+            Assert.False(export.IsExportInProgress);
         }
 
         [Fact]

@@ -339,7 +339,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
             dr.ReadConfig();
             dr.Setup.TitleText = BaseConstants.ApplicationDisplayName;
             dr.Setup.AppName = BaseConstants.ApplicationDisplayName;
-            dr.Setup.AppAssembly = Assembly.GetExecutingAssembly();
+            dr.Setup.AppAssembly = Assembly.GetEntryAssembly();
             dr.Setup.EmailReportAddress = Constant.GetSupportEmailUsingAppMetaData(BaseConstants.ApplicationDisplayName);
             dr.Setup.TakeScreenshot = true;
             dr.Show((IoC.BaseServiceLocator.BaseAppService.BaseBenchAppService != null && IoC.BaseServiceLocator.BaseAppService.BaseBenchAppService.IsPoppedIn) ? null : Application.Current?.MainWindow, CommonStrings.STR_DefectReportMessageApps, ex);

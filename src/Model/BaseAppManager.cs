@@ -389,7 +389,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
             BackgroundWorker backgroundWorker = new BackgroundWorker();
             backgroundWorker.DoWork += delegate (object s, DoWorkEventArgs args)
             {
-                Thread.CurrentThread.Name = "Worker Thread (Closing Application)";
+                if (Thread.CurrentThread.Name == null)
+                    Thread.CurrentThread.Name = "Worker Thread (Closing Application)";
                 try
                 {
                     this.BeginApplicationCloseAndWaitToCompleted();

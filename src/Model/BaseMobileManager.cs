@@ -133,6 +133,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
                     "[MobileManager.StartInstance] Got an exception attempting to start instance: {0} {1}",
                     e.Message,
                     e.StackTrace);
+                if (IsMobileEnabledChanged != null)
+                    IsMobileEnabledChanged(this, new MobileEnabledEventArgs(IsRunning));
             }
         }
         protected virtual void DoStart()
@@ -150,7 +152,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
 
         protected virtual void startWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            Thread.CurrentThread.Name = "Worker Thread (Mobile Start)";
+            if (Thread.CurrentThread.Name == null)
+                Thread.CurrentThread.Name = "Worker Thread (Mobile Start)";
             try
             {
                 BenchVueLogger.Instance.Log("[Mobile] Starting mobile");
@@ -166,6 +169,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
             catch(Exception ex)
             {
                 BenchVueLogger.Instance.Log("[Mobile] Starting mobile error " + ex.Message);
+                IsRunning = false;
                 BaseServiceLocator.BaseNotificationManager.RaiseNotification(ex.Message, CommonErrorSeverity.Critical);
             }
         }
@@ -225,7 +229,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
 
         protected virtual void stopWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            Thread.CurrentThread.Name = "Worker Thread (Mobile Stop)";
+            if (Thread.CurrentThread.Name == null)
+                Thread.CurrentThread.Name = "Worker Thread (Mobile Stop)";
             try
             {
                 Thread.Sleep(1000);

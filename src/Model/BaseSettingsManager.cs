@@ -109,11 +109,13 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
                 {
                     Directory.CreateDirectory(dir);
                 }
-                var fileStream = new FileStream(filename, FileMode.Create);
-                var sw = new StreamWriter(fileStream);
-                sw.Write(settingsContent);
-                sw.Flush();
-                sw.Close();
+                using (var fileStream = new FileStream(filename, FileMode.Create))
+                using (var sw = new StreamWriter(fileStream))
+                {
+                    sw.Write(settingsContent);
+                    sw.Flush();
+                    sw.Close();
+                }
             }
             catch (Exception ex)
             {
@@ -162,11 +164,13 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
                 {
                     return;
                 }
-                FileStream fr = new FileStream(filename, FileMode.Open);
-                StreamReader sr = new StreamReader(fr);
-                fileContents = sr.ReadToEnd();
+                using (FileStream fr = new FileStream(filename, FileMode.Open))
+                using (StreamReader sr = new StreamReader(fr))
+                {
+                    fileContents = sr.ReadToEnd();
 
-                sr.Close();
+                    sr.Close();
+                }
             }
             catch (Exception ex)
             {

@@ -232,7 +232,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Automation
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 try
                 {
@@ -254,7 +254,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Automation
                 {
                     //do nothing ... 
                 }
-                throw ex;
+                throw;
             }
             if (errorMessages != null && errorMessages.Length > 0)
             {

@@ -618,7 +618,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 				BackgroundWorker start = new BackgroundWorker();
 				start.DoWork += (object s, DoWorkEventArgs e2) =>
 				{
-					Thread.CurrentThread.Name = "Worker Thread (Start Meas Datalog)";
+					if (Thread.CurrentThread.Name == null)
+						Thread.CurrentThread.Name = "Worker Thread (Start Meas Datalog)";
 
 					// Wait for the proper start time
 					TimeSpan t = StartTime - DateTime.Now;
@@ -830,7 +831,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 		protected virtual void RecordWriter_DoWork(object sender, DoWorkEventArgs e)
 		{
 			// Rename Thread
-			Thread.CurrentThread.Name = "Worker Thread (Meas Datalog - Data Manager Record Writer)";
+			if (Thread.CurrentThread.Name == null)
+				Thread.CurrentThread.Name = "Worker Thread (Meas Datalog - Data Manager Record Writer)";
 
 			try
 			{
@@ -1029,7 +1031,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 		protected virtual void DatalogWorker_DoWork(object sender, DoWorkEventArgs e)
 		{
 			// Rename Thread
-			Thread.CurrentThread.Name = "Worker Thread (Meas Datalog - Instr Data Collection)";
+			if (Thread.CurrentThread.Name == null)
+				Thread.CurrentThread.Name = "Worker Thread (Meas Datalog - Instr Data Collection)";
 
 			try
 			{
@@ -1177,7 +1180,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 			{
 				cancelStartEvent.Set();
 				datalogControllerThreadEvent.Set();
-				e.Result = true;
+				e.Result = e.Result ?? true;
 			}
 		}
 
@@ -1736,7 +1739,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 			BackgroundWorker track = new BackgroundWorker();
 			track.DoWork += (object s, DoWorkEventArgs e) =>
 			{
-				Thread.CurrentThread.Name = "Worker Thread (Track Open Datalog)";
+				if (Thread.CurrentThread.Name == null)
+					Thread.CurrentThread.Name = "Worker Thread (Track Open Datalog)";
 
 				try
 				{
@@ -1765,7 +1769,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 					else
 					{
 						// Only do this if this operation was not requested to be cancelled
-						Application.Current.Dispatcher.BeginInvoke((System.Action)(() =>
+						Application.Current.Dispatcher.Invoke((System.Action)(() =>
 						{
 							BVDataBundle metadata = DataManagerClientProxy.GetMetadata(datasetHandle);
 
@@ -1925,7 +1929,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 		protected virtual void LoadDatasetConfiguration()
 		{
 			BVDataBundle metadata = DataManagerClientProxy.GetMetadata(datasetHandle);
-			if (metadata.ContainsKey(MetaDataDatalogSampleRateKey))
+			if (metadata != null && metadata.ContainsKey(MetaDataDatalogSampleRateKey))
 			{
 				DatalogSampleRate = ((CustomDoubleMetadata)metadata.GetValue(MetaDataDatalogSampleRateKey)).Value;
 			}

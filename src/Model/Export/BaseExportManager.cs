@@ -200,7 +200,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Export
 
         public virtual void CancelExport(bool bGlobalCancelled = false)
         {
-            if (this.isGlobalExport && !bGlobalCancelled)
+            if (this.isGlobalExport && this.benchExportContext != null && !bGlobalCancelled)
             {
                 BaseServiceLocator.BaseAppService.SendGlobalExportCancel();
                 return;
@@ -231,7 +231,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Export
                 bool retValue = false;
                 lock (this)
                 {
-                    if (this.benchExportContext != null)
+                    if (this.benchExportContext != null || !this.ExportInProgressEvent.WaitOne(0))
                     {
                         retValue = true;
                     }
@@ -370,7 +370,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Export
                     this.UpdateExportBlackoutMessage(oExportStatus.Message);
                 }
             }
-            else if (oExportStatus.Status == ExportActionEnum.ExportError)
+            else if (oExportStatus.Status == ExportActionEnum.ExportError && !this.isGlobalExport)
             {
                 this.BaseNotificationManager.RaiseNotification(oExportStatus.ExceptionInfo);
             }

@@ -379,7 +379,10 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Screenshot
                     }
                     else
                     {
-                        throw;
+                        IsRunning = false;
+                        RaiseRunControlEvent(new RunControlArgs("Stopped"));
+                        BaseServiceLocator.BaseNotificationManager.RaiseNotification(ex.Message, CommonErrorSeverity.Error);
+                        result = true;
                     }
                 }
                 if (result)  //done = completed, cancel or error.

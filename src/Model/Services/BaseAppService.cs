@@ -153,7 +153,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Services
         {
             try
             {
-                _BaseBenchAppService.Dispose();
+                _BaseBenchAppService?.Dispose();
                 if (!BaseAppManager.IsDataViewer)
                 {
                     DeregisterAllInstruments();

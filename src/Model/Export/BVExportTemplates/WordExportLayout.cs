@@ -116,12 +116,12 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Export.BVExportTemplate
             keys.IsBoldKey = true;
             keysList.Add(keys);
 
-            var model = BaseServiceLocator.BaseInstrumentManager.InstrumentResource.Instrument.ModelNumber;
+            var model = BaseServiceLocator.BaseInstrumentManager.InstrumentResource.Instrument?.ModelNumber;
             keys = new KeyValueTableLayoutEntity(CommonStrings.LBL_Model + ": ", model);
             keys.IsBoldKey = true;
             keysList.Add(keys);
 
-            var serial = BaseServiceLocator.BaseInstrumentManager.InstrumentResource.Instrument.SerialNumber;
+            var serial = BaseServiceLocator.BaseInstrumentManager.InstrumentResource.Instrument?.SerialNumber;
             keys = new KeyValueTableLayoutEntity(CommonStrings.LBL_SerialNumber + ": ", serial);
             keys.IsBoldKey = true;
             keysList.Add(keys);
