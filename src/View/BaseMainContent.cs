@@ -195,11 +195,11 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View
                         System.Diagnostics.Process.Start("explorer.exe", @"/select," + fullPath);
                     }
                 }
-                catch (UnauthorizedAccessException unauthorizedAccessException)
+                catch (Exception exception) when (exception is UnauthorizedAccessException || exception is IOException || exception is ArgumentException)
                 {
                     BaseServiceLocator.BaseNotificationManager.RaiseNotification(
                         string.Format(BaseStrings.Screenshot_FailedExportScreenToFile,
-                            unauthorizedAccessException.Message),
+                            exception.Message),
                         CommonErrorSeverity.Critical, CommonErrorAnchorTags.BottomRibbonExportErrorAnchor);
                 }
             }

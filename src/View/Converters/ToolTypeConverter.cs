@@ -20,11 +20,11 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View.Converters
         }
 
         /// <summary>
-        /// Returns the tool type named by the parameter.
+        /// Returns the tool type named by the parameter when checked; an unchecked button leaves the tool alone.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return Enum.Parse(typeof(ToolType), (string)parameter);
+            return true.Equals(value) ? Enum.Parse(typeof(ToolType), (string)parameter) : Binding.DoNothing;
         }
     }
 }

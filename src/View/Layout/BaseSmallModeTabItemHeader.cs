@@ -138,10 +138,12 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View.Layout
             // Create header text
             _headerText = new TextBlock();
             _headerText.Margin = new System.Windows.Thickness(5, 2, 5, 2);
+            _headerText.Text = this.HeaderText;
 
             // Put the textblock into the label, in the text column
             textLabel.Content = _headerText;
             Grid.SetColumn(textLabel, 1);
+            _headerGrid.Children.Add(textLabel);
 
             // Setup some properties
             _headerGrid.Background = Brushes.Transparent; // Make the entire header button clickable.

@@ -110,7 +110,11 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View.Screenshot
             {
                 throw new NotSupportedException();
             }
-            DrawingCanvas.SaveTo(EnumSaveTo.ToFile, fullPath, format);
+            if (!DrawingCanvas.SaveTo(EnumSaveTo.ToFile, fullPath, format))
+            {
+                BaseServiceLocator.BaseNotificationManager.RaiseNotification(BaseStrings.Screenshot_FailedExportScreenToFile, CommonErrorSeverity.Critical, CommonErrorAnchorTags.BottomRibbonExportErrorAnchor);
+                return;
+            }
             if (showInExplorer)
             {
                 System.Diagnostics.Process.Start("explorer.exe", "/select,\"" + fullPath + "\"");
