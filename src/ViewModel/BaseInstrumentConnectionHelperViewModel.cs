@@ -60,10 +60,13 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel
             viewModel.ConnectClicked -= vm_ConnectClicked;
             BaseAppManager.SetInstrumentConnectionViewVisible(false);
 
-            // With nothing selected the view is already hidden, but nothing is registered and
-            // ClearConnectionDisplay is skipped, so HideView is not raised.
+            // With nothing selected the view is already hidden and nothing is registered; the view
+            // model is still torn down and HideView raised, so the view does not stay up unanswered.
             if (viewModel.SelectedInstrument == null)
+            {
+                ClearConnectionDisplay();
                 return;
+            }
 
             // Only the first related resource is used, so at least one must exist.
             string instrumentAddress = viewModel.SelectedInstrument.Model.RelatedResources[0].ResourceDescriptor;

@@ -1,7 +1,8 @@
 /*
  * Backs the main window's title bar and its pop-in, help and settings buttons. The app manager
  * comes from the service locator on first use unless one was assigned. The constructor subscribes
- * to the manager's title changes, so any title it raises later replaces the default. When the
+ * to the manager's title changes, and an assigned manager takes that subscription over, so any
+ * title it raises later replaces the default. When the
  * manager reports a data-viewer session, pop-in is hidden and the title is rebuilt from the
  * data-log manager's file name once a viewer load completes. Commands are built lazily and forward
  * to the app manager.
@@ -24,15 +25,21 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel
         public BaseAppManager BaseAppManager
         {
             // The manager is resolved lazily: a null backing field is filled from the service
-            // locator on each read, so assigning null makes the next read fetch the located
-            // instance again.
+            // locator on each read. Assigning moves the title subscription to the new manager, and
+            // assigning null fetches the located instance again.
             get
             {
                 if (_BaseAppManager == null)
                     _BaseAppManager = BaseServiceLocator.BaseAppManager;
                 return _BaseAppManager;
             }
-            set { _BaseAppManager = value; }
+            set
+            {
+                if (_BaseAppManager != null)
+                    _BaseAppManager.TitleChanged -= ApplicationManager_TitleChanged;
+                _BaseAppManager = value;
+                BaseAppManager.TitleChanged += ApplicationManager_TitleChanged;
+            }
         }
 
         public BaseMainWindowViewModel()

@@ -827,10 +827,11 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel.DataLog
       OpenFileDialog ofd = new OpenFileDialog();
       if (BatchFilePath != null)
       {
-        // Repeats until no doubled backslash remains, so "a\\\\b" shrinks in two passes to "a\b".
-        // Each assignment goes through the setter and updates the manager.
-        while (BatchFilePath.IndexOf("\\\\") != -1)
-          BatchFilePath = BatchFilePath.Replace("\\\\", "\\");
+        // Repeats until no doubled backslash remains after the first character, so "a\\\\b" shrinks
+        // in two passes to "a\b" and a network share's leading "\\" stays. Each assignment goes
+        // through the setter and updates the manager.
+        while (BatchFilePath.LastIndexOf("\\\\") > 0)
+          BatchFilePath = BatchFilePath[0] + BatchFilePath.Substring(1).Replace("\\\\", "\\");
       }
 
       string dir = BatchFilePath;
@@ -1587,7 +1588,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel.DataLog
 
     /// <summary>
     /// Creates a worker only when none exists. The worker loops until the stack is empty and then
-    /// clears its own reference, so the next request starts a new one.
+    /// clears its own reference, so the next request starts a new one; a request pushed before the
+    /// reference was cleared starts one there.
     /// </summary>
     protected virtual void StartDataUpdateBackgroundThread()
     {
@@ -1612,6 +1614,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel.DataLog
           }
 
           _UpdateDataWorker = null;
+          if (_UpdateDataRequests.Count > 0)
+            StartDataUpdateBackgroundThread();
         };
         _UpdateDataWorker.RunWorkerAsync();
       }
@@ -1716,8 +1720,9 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel.DataLog
 
       IsLimitOn = BaseDataLogManager.IsLimitEnabled;
       // Each limit setter checks against the other limit's current value and refuses a value on
-      // the wrong side, so upper is set before lower and a stored pair can be refused in this
-      // order.
+      // the wrong side, so the upper limit is checked against the manager's lower limit, not the
+      // one shown before, and only a stored pair with lower above upper is refused.
+      _LowerLimit = BaseDataLogManager.LowerLimit;
       UpperLimit = BaseDataLogManager.UpperLimit;
       UpperLimitOverload = BaseDataLogManager.UpperLimitOverload;
       LowerLimit = BaseDataLogManager.LowerLimit;
@@ -1927,7 +1932,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel.DataLog
 
     /// <summary>
     /// Creates a worker only if none is running; it loops until no request is left and then clears
-    /// its own reference.
+    /// its own reference, starting a new worker for a request pushed before it was cleared.
     /// </summary>
     protected virtual void StartChartUpdateWorker()
     {
@@ -1950,6 +1955,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel.DataLog
           }
 
           _UpdateChartWorker = null;
+          if (_UpdateChartRequests.Count > 0)
+            StartChartUpdateWorker();
         };
         _UpdateChartWorker.RunWorkerAsync();
       }
@@ -2109,7 +2116,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel.DataLog
         try
         {
           if (tracesData[traceKey].Length == 0)
-            return;
+            continue;
 
           List<Point> dataPoints = new List<Point>();
 
