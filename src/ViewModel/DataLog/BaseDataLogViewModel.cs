@@ -1412,7 +1412,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel.DataLog
 
       countdownWorker.DoWork += delegate 
       {
-        Thread.CurrentThread.Name = "Worker Thread (Countdown - Meas Datalog View Model)";
+        if (Thread.CurrentThread.Name == null)
+          Thread.CurrentThread.Name = "Worker Thread (Countdown - Meas Datalog View Model)";
 
         // The flag is reset just before the worker starts; setting it before the first check ends
         // the loop without any update.
@@ -1447,7 +1448,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel.DataLog
 
         _datalogDurationWorker.DoWork += delegate 
         {
-          Thread.CurrentThread.Name = "Worker Thread (Datalog Duration Timer - Meas Datalog View Model)";
+          if (Thread.CurrentThread.Name == null)
+            Thread.CurrentThread.Name = "Worker Thread (Datalog Duration Timer - Meas Datalog View Model)";
 
           while (!_CancelDuration)
           {
@@ -1598,7 +1600,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel.DataLog
         _UpdateDataWorker = new BackgroundWorker();
         _UpdateDataWorker.DoWork += delegate
         {
-          Thread.CurrentThread.Name = "Worker Thread (Data Manager Update Worker - Meas Datalog View Model)";
+          if (Thread.CurrentThread.Name == null)
+            Thread.CurrentThread.Name = "Worker Thread (Data Manager Update Worker - Meas Datalog View Model)";
 
           bool request;
           while (_UpdateDataRequests.Count > 0)
@@ -1941,7 +1944,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel.DataLog
         _UpdateChartWorker = new BackgroundWorker();
         _UpdateChartWorker.DoWork += delegate 
         {
-        Thread.CurrentThread.Name = "Worker Thread (Chart Update Worker - Meas Datalog View Model)";
+        if (Thread.CurrentThread.Name == null)
+          Thread.CurrentThread.Name = "Worker Thread (Chart Update Worker - Meas Datalog View Model)";
 
           while (_UpdateChartRequests.Count > 0)
           {
