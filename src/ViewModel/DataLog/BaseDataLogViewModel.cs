@@ -990,7 +990,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel.DataLog
         // was entered before.
         BaseDataLogManager.DatalogSampleRate = newSampleRate;
         SetDatalogSampleRate(newSampleRate);
-        MinimumDuration = TimeSpan.FromSeconds(Math.Ceiling((double)BaseDataLogManager.DatalogSampleRate));
+        MinimumDuration = TimeSpan.FromSeconds(Math.Ceiling(BaseDataLogManager.DatalogSampleRate));
       }
 
       MinimumSampleRate = TimeSpan.FromSeconds(BaseDataLogManager.MinimumMeasSampleRate);
