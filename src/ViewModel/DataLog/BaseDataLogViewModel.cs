@@ -2126,24 +2126,24 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel.DataLog
 
           foreach (TracePoint<Int64, Double> valuePoint in tracesData[traceKey])
           {
-            Point fakePoint = new Point();
+            Point chartPoint = new Point();
             DateTime time = DateTime.FromFileTime(valuePoint.XData);
-            fakePoint.X = (time - Chart.RealTimeClockStartTime).TotalSeconds;
-            fakePoint.Y = valuePoint.YData;
+            chartPoint.X = (time - Chart.RealTimeClockStartTime).TotalSeconds;
+            chartPoint.Y = valuePoint.YData;
             // These exact values are drawn as infinities and set the manager's overload flag.
             // Nothing here clears that flag, so it stays set once any trace has an overload.
-            if (fakePoint.Y == 9.9e+37)
+            if (chartPoint.Y == 9.9e+37)
             {
-              fakePoint.Y = double.PositiveInfinity;
+              chartPoint.Y = double.PositiveInfinity;
               BaseDataLogManager.IsOverloadDetectedInData = true;
             }
-            if (fakePoint.Y == -9.9e+37)
+            if (chartPoint.Y == -9.9e+37)
             {
-              fakePoint.Y = double.NegativeInfinity;
+              chartPoint.Y = double.NegativeInfinity;
               BaseDataLogManager.IsOverloadDetectedInData = true;
             }
 
-            dataPoints.Add(fakePoint);
+            dataPoints.Add(chartPoint);
           }
 
           SetTraceDataPoints(dataPoints, traceKey);
