@@ -483,8 +483,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel
 					{
 						vm.BlackoutTitle = Common.Resources.Resources.CommonStrings.CommonUIRestoreDatasetInProgress;
 						vm.BlackoutIconOptions = AppBlackoutIconOptions.Export;
-						var exportInfo = (LoadingDataLogFileBlackout)info;
-						if (exportInfo.IsCancelVisible)
+						var loadInfo = (LoadingDataLogFileBlackout)info;
+						if (loadInfo.IsCancelVisible)
                         {
                             System.Collections.ObjectModel.ObservableCollection<object> ap = new System.Collections.ObjectModel.ObservableCollection<object>();
                             ap.Add(new BlackoutMenuOptionViewModel(Common.Resources.Resources.CommonStrings.LBL_Cancel, CancelLoadDataLogFileCommand, true));
