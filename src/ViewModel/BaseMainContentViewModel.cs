@@ -262,8 +262,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel
 
 		protected virtual void ShowHideBlackout(bool isVisible, BaseBlackout info)
         {
-			BaseBlackoutViewModel vm = null;
-		    vm = AppTemplateClassFactory.Instance.CreateTranslatedInstance<BaseBlackoutViewModel>();
+			BaseBlackoutViewModel vm = AppTemplateClassFactory.Instance.CreateTranslatedInstance<BaseBlackoutViewModel>();
             vm.IsBlackoutVisible = isVisible;
 
             switch (info.Type)

@@ -67,7 +67,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel
         {
             // Each mode gets its own overlay instance, so showing the blackout on one mode leaves
             // the others uncovered; it is never null after construction unless reassigned.
-            BlackoutViewModel = new BaseBlackoutViewModel { };
+            BlackoutViewModel = new BaseBlackoutViewModel();
             // Modes start shown and enabled, so a subclass must clear these to hide or lock
             // itself.
             IsModeVisible = true;
