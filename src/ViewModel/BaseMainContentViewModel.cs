@@ -262,8 +262,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel
 
 		protected virtual void ShowHideBlackout(bool isVisible, BaseBlackout info)
         {
-			BaseBlackoutViewModel vm = null;
-		    vm = AppTemplateClassFactory.Instance.CreateTranslatedInstance<BaseBlackoutViewModel>();
+			BaseBlackoutViewModel vm = AppTemplateClassFactory.Instance.CreateTranslatedInstance<BaseBlackoutViewModel>();
             vm.IsBlackoutVisible = isVisible;
 
             switch (info.Type)
@@ -483,8 +482,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.ViewModel
 					{
 						vm.BlackoutTitle = Common.Resources.Resources.CommonStrings.CommonUIRestoreDatasetInProgress;
 						vm.BlackoutIconOptions = AppBlackoutIconOptions.Export;
-						var exportInfo = (LoadingDataLogFileBlackout)info;
-						if (exportInfo.IsCancelVisible)
+						var loadInfo = (LoadingDataLogFileBlackout)info;
+						if (loadInfo.IsCancelVisible)
                         {
                             System.Collections.ObjectModel.ObservableCollection<object> ap = new System.Collections.ObjectModel.ObservableCollection<object>();
                             ap.Add(new BlackoutMenuOptionViewModel(Common.Resources.Resources.CommonStrings.LBL_Cancel, CancelLoadDataLogFileCommand, true));
