@@ -16,8 +16,8 @@ using System.Windows.Input;
 namespace Keysight.BenchVue.Common.ApplicationBase.View.BottomRibbon
 {
     /// <summary>
-    /// Issue: The Gear ToggleButton wasn't handling the cancel of menu selections correctly.  
-    /// We now handle the Closed event to support that.  
+    /// Handles the Closed event of its menu, so a cancelled menu selection leaves the button
+    /// unchecked.
     /// </summary>
     public class BottomRibbonToggleButton : ToggleButton
     {
