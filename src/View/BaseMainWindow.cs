@@ -190,8 +190,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View
             {
                 if (Environment.OSVersion.Version.Major > 5) // Vista and Higher
                 {
-                    var temp = new WindowInteropHelper(Application.Current.MainWindow);
-                    TaskbarManager.Instance.SetApplicationIdForSpecificWindow(temp.Handle, "Bench Utility");
+                    TaskbarManager.Instance.SetApplicationIdForSpecificWindow(new WindowInteropHelper(Application.Current.MainWindow).Handle, "Bench Utility");
                     TaskbarManager.Instance.ApplicationId = "Bench Utility";
                 }
 
@@ -273,10 +272,9 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View
 
         public virtual void PopIn()
         {
-            UIElement tempMainContent = _MainContent;
             _isPoppedIn = true;
             _MainContentHostGrid.Children.Remove(_MainContent);
-            BaseServiceLocator.BaseAppService.BaseBenchAppService.PopIn(tempMainContent);
+            BaseServiceLocator.BaseAppService.BaseBenchAppService.PopIn(_MainContent);
             Hide();
             if (BaseAppManager.BenchPopInOnStart && !_hasRaisedApplicationLoadedEvent)
             {
@@ -288,8 +286,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View
         public virtual void PopOut(bool notify)
         {
             _isPoppedIn = false;
-            UIElement tempMainContent = BaseServiceLocator.BaseAppService.BaseBenchAppService.PopOut();
-            _MainContent = tempMainContent;
+            _MainContent = BaseServiceLocator.BaseAppService.BaseBenchAppService.PopOut();
             _MainContentHostGrid.Children.Add(_MainContent);
             var helper = new WindowInteropHelper(this);
             helper.Owner = IntPtr.Zero;
