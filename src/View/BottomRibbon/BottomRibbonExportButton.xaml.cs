@@ -107,8 +107,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View.BottomRibbon
       /// </summary>
       public static void HandleExportOptionsChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
       {
-         BottomRibbonExportButton myScreenShotButton = obj as BottomRibbonExportButton;
-         myScreenShotButton.ConsumeExportOptions(args.NewValue as BottomRibbonExportOptions);
+         BottomRibbonExportButton exportButton = obj as BottomRibbonExportButton;
+         exportButton.ConsumeExportOptions(args.NewValue as BottomRibbonExportOptions);
       }
 
       public void ConsumeExportOptions(BottomRibbonExportOptions options)

@@ -41,13 +41,13 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View.Layout
          // happens here; CreateHeaderContent applies the value later instead.
          if (obj is BaseLargeModeTabItemHeader)
          {
-            BaseLargeModeTabItemHeader buttonHeader = obj as BaseLargeModeTabItemHeader;
+            BaseLargeModeTabItemHeader header = obj as BaseLargeModeTabItemHeader;
             if (args.NewValue != null)
             {
                string text = (string)args.NewValue;
-               if (buttonHeader._headerText != null)
+               if (header._headerText != null)
                {
-                  buttonHeader._headerText.Text = text;
+                  header._headerText.Text = text;
                }
             }
          }
@@ -68,15 +68,15 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View.Layout
       {
          if (obj is BaseLargeModeTabItemHeader)
          {
-            BaseLargeModeTabItemHeader buttonHeader = obj as BaseLargeModeTabItemHeader;
+            BaseLargeModeTabItemHeader header = obj as BaseLargeModeTabItemHeader;
             if (args.NewValue != null)
             {
                string text = (string)args.NewValue;
                // The tooltip is set on the whole grid rather than on the text, so hovering
                // anywhere over the header, icon included, shows it.
-               if (buttonHeader._headerGrid != null)
+               if (header._headerGrid != null)
                {
-                  buttonHeader._headerGrid.ToolTip = text;
+                  header._headerGrid.ToolTip = text;
                }
             }
          }
@@ -97,16 +97,16 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View.Layout
       {
          if (obj is BaseLargeModeTabItemHeader)
          {
-            BaseLargeModeTabItemHeader buttonHeader = obj as BaseLargeModeTabItemHeader;
+            BaseLargeModeTabItemHeader header = obj as BaseLargeModeTabItemHeader;
             if (args.NewValue != null)
             {
                UIElement element = (UIElement)args.NewValue;
-               if (buttonHeader._headerIconViewbox != null)
+               if (header._headerIconViewbox != null)
                {
                   // Viewbox.Child holds a single element, so a new icon replaces the previous one.
                   // A UIElement can have only one visual parent, so the same icon instance cannot
                   // be shared between headers.
-                  buttonHeader._headerIconViewbox.Child = element;
+                  header._headerIconViewbox.Child = element;
                }
             }
          }

@@ -99,9 +99,9 @@ namespace Keysight.BenchVue.Common.ApplicationBase.View.Layout
             adorner.Child = grid;
             this.Content = adorner;
 
-            Grid ContentGrid = new Grid();
-            grid.Children.Add(ContentGrid);
-            this.ContentGrid = ContentGrid;
+            Grid contentGrid = new Grid();
+            grid.Children.Add(contentGrid);
+            this.ContentGrid = contentGrid;
 
             this.Loaded += MainContent_Loaded;
             if(SmallViewContent != null)
