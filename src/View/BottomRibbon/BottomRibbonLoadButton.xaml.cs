@@ -1,6 +1,6 @@
 /*
- * Code-behind for a BottomRibbonToggleButton subclass with empty markup; the constructor only
- * loads that markup.
+ * Code-behind for a BottomRibbonToggleButton subclass whose markup sets its command and menu;
+ * the constructor only loads that markup.
  */
 namespace Keysight.BenchVue.Common.ApplicationBase.View.BottomRibbon
 {
