@@ -111,10 +111,10 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Export
             }
         }
 
-        public virtual void Export(BenchInteropExportOptions exportType, BenchInteropExportTargets exportDestination, AppExportContext benchExportContext0 = null)
+        public virtual void Export(BenchInteropExportOptions exportType, BenchInteropExportTargets exportDestination, AppExportContext exportContext = null)
         {
-            this.isGlobalExport = (benchExportContext0 != null && benchExportContext0.IsBenchExport);
-            this.benchExportContext = benchExportContext0;
+            this.isGlobalExport = (exportContext != null && exportContext.IsBenchExport);
+            this.benchExportContext = exportContext;
 
             if (!this.CheckDestinationApplicationPrerequisites(exportType, exportDestination))
             {

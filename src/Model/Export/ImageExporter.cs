@@ -40,9 +40,9 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Export
 
                         var screenShotDlgView = new GenericScreenExportDlgView(context, dialogSettings);
                         screenShotDlgView.SetOwner(Common.ApplicationBase.IoC.BaseServiceLocator.BaseAppManager.IsPoppedIn);
-                        var dlgViewModel1 = screenShotDlgView.ViewModel;
+                        var screenShotDlgViewModel = screenShotDlgView.ViewModel;
                         // Place in a filename (and also the exportContext)
-                        dlgViewModel1.SetFilenameModel(ExportScreenFilename);
+                        screenShotDlgViewModel.SetFilenameModel(ExportScreenFilename);
 
                         Window owner = null;
                         if(!Common.ApplicationBase.IoC.BaseServiceLocator.BaseAppManager.IsPoppedIn)
@@ -64,10 +64,10 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Export
                                     return;
                                 }
 
-                                var selectedImageFileType = dlgViewModel1.SelectedImageFileType;
-                                var fullFile = dlgViewModel1.FullFileName;
+                                var selectedImageFileType = screenShotDlgViewModel.SelectedImageFileType;
+                                var fullFile = screenShotDlgViewModel.FullFileName;
 
-                                var args = new CreateImageForExportRequestEventArgs(dlgViewModel1.FullFileName, selectedImageFileType, exportDestination);
+                                var args = new CreateImageForExportRequestEventArgs(screenShotDlgViewModel.FullFileName, selectedImageFileType, exportDestination);
 
                                 if (BaseAppManager.SelectedApplicationMode == BaseApplicationMode.DataLog.ToString())
                                 {
