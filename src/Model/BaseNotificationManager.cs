@@ -130,8 +130,8 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
                 case -9003:
                 case -9004:
                     {
-                        String blah = CommonStrings.CommonNotificationEmailFailedToSend + " " + e.ErrorString;
-                        RaiseNotification(blah, CommonErrorSeverity.Error);
+                        String errorMessage = CommonStrings.CommonNotificationEmailFailedToSend + " " + e.ErrorString;
+                        RaiseNotification(errorMessage, CommonErrorSeverity.Error);
                         break;
                     }
             }
