@@ -607,7 +607,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.DataLog
 				DatalogStarted(this, EventArgs.Empty);
 			}
 
-			if (DatalogStartCondition == 0)
+			if (DatalogStartCondition == DatalogStartConditions.StartClicked)
 			{
 				StartDatalogThread();
 			}
