@@ -81,7 +81,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Utilities.BindingErrors
                 // To avoid a deadlock within the UI move this to a separate thread
                 BackgroundWorker backWorker = new BackgroundWorker();
 
-                backWorker.DoWork += (object e, DoWorkEventArgs s) =>
+                backWorker.DoWork += (object s, DoWorkEventArgs e) =>
                 {
                     int retryMax = 20;
 
