@@ -33,13 +33,13 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Utilities.BindingErrors
 
         public void Attach()
         {
-            PresentationTraceSources.DataBindingSource.Listeners.Add((TraceListener)new BindingErrorTraceListener());
+            PresentationTraceSources.DataBindingSource.Listeners.Add(new BindingErrorTraceListener());
         }
 
         public void ClearTraceListenersAndAttach()
         {
             PresentationTraceSources.Refresh();
-            PresentationTraceSources.DataBindingSource.Listeners.Add((TraceListener)new ConsoleTraceListener());
+            PresentationTraceSources.DataBindingSource.Listeners.Add(new ConsoleTraceListener());
             Attach();
             PresentationTraceSources.DataBindingSource.Switch.Level = SourceLevels.Warning;
         }
