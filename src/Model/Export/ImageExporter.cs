@@ -69,7 +69,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Export
 
                                 var args = new CreateImageForExportRequestEventArgs(screenShotDlgViewModel.FullFileName, selectedImageFileType, exportDestination);
 
-                                if (BaseAppManager.SelectedApplicationMode == BaseApplicationMode.DataLog.ToString())
+                                if (BaseAppManager.SelectedApplicationMode == BaseApplicationMode.DataLog)
                                 {
                                     Common.ApplicationBase.IoC.BaseServiceLocator.BaseExportManager.RaiseCreateImageForExportRequest(args);
                                 }
