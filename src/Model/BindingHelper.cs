@@ -20,7 +20,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
             var body = propertyExpression.Body as MemberExpression;
             if (body == null || !(body.Member is PropertyInfo))
             {
-                throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, "Expression must be of the form 'this.PropertyName'. " + "Invalid expression '{0}'.", propertyExpression), "propertyExpression");
+                throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, "Expression must be of the form 'this.PropertyName'. " + "Invalid expression '{0}'.", propertyExpression), "propertyBLOCKED EXPRESSION;");
             }
 
             return new Binding(body.Member.Name);
@@ -31,7 +31,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model
             var body = propertyExpression.Body as MemberExpression;
             if (body == null || !(body.Member is PropertyInfo))
             {
-                throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, "Expression must be of the form 'this.PropertyName'. " + "Invalid expression '{0}'.", propertyExpression), "propertyExpression");
+                throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, "Expression must be of the form 'this.PropertyName'. " + "Invalid expression '{0}'.", propertyExpression), "propertyBLOCKED EXPRESSION;");
             }
 
             return new Binding(body.Member.Name)

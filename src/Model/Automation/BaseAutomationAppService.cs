@@ -118,7 +118,7 @@ namespace Keysight.BenchVue.Common.ApplicationBase.Model.Automation
             {
                 throw new ArgumentException(string.Format(CultureInfo.CurrentCulture,
                     "Expression must be of the form 'Strings.PropertyName'. Invalid expression '{0}'.",
-                    propertyExpression), "propertyExpression");
+                    propertyExpression), "propertyBLOCKED EXPRESSION;");
             }
             var actualDerivedClass = resourceName.Member.ReflectedType.FullName;
             ResourceManager rm = null;
